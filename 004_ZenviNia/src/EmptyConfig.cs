@@ -1,0 +1,6 @@
+internal class EmptyConfig
+{
+    public EmptyConfig()
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace ZenviNia.Structure
+{
+    /// <summary>
+    /// Holds no settings; instances carry no state.
+    /// </summary>
+    public class SolveOptions
+    {
+        public SolveOptions()
+        {
+        }
+    }
+}
