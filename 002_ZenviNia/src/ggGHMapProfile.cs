@@ -80,7 +80,7 @@ namespace ZenviNia
         /// A null Profile prints as an empty string after the name.
         /// </summary>
         public override string ToString() { return Value.Name + " : " + (Value.Profile == null ? "" : Value.Profile.ToString()); }
-        public override GH_IGoo Duplicate() { return new GH_ProfileMap(this); }
+        public override IGH_Goo Duplicate() { return new GH_ProfileMap(this); }
         public override bool IsValid  { get { return true; } }
         public override string TypeDescription { get { return "Profile Map"; } }
         public override string TypeName {  get { return "ProfileMap"; } }

@@ -10,3 +10,5 @@ using System.Reflection;
 [assembly: AssemblyCulture("")]
 [assembly: AssemblyVersion("25.8.14.8")]
 [assembly: AssemblyFileVersion("25.8.14.8")]
+[assembly: System.Runtime.InteropServices.Guid("0409033F-DA62-4A64-9EEC-B6ED8F6F5B9A")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ZenviNia.Tests")]

@@ -231,9 +231,4 @@ namespace ZenviNia
             return GGRhinoUtil.GetPlugInObjectInterface(ref id);
         }
     }
-    internal class ggAssemblyInfo
-    {
-        internal static string mVersion = "25.8.14.8";
-        public ggAssemblyInfo() { }
-    }
 }
