@@ -8,6 +8,26 @@ namespace Rhino.Input
     public enum GetResult { NoResult = 0, Cancel = 1, Nothing = 2, Option = 3, Number = 4, String = 11 }
 }
 
+namespace Rhino.Input
+{
+    public static class RhinoGet
+    {
+        /// <summary>Prompts for a line of text: Cancel at the end of input, Nothing for an empty line unless acceptNothing.</summary>
+        public static Rhino.Commands.Result GetString(string prompt, bool acceptNothing, ref string outputString)
+        {
+            RhinoApp.WriteLine(prompt);
+            string line = Console.In.ReadLine();
+            if (line == null)
+                return Rhino.Commands.Result.Cancel;
+            line = line.Trim();
+            if (line.Length == 0 && !acceptNothing)
+                return Rhino.Commands.Result.Nothing;
+            outputString = line;
+            return Rhino.Commands.Result.Success;
+        }
+    }
+}
+
 namespace Rhino.Input.Custom
 {
     /// <summary>A two-valued command option: the first name stands for true, the second for false.</summary>

@@ -12,6 +12,8 @@ namespace Rhino
     {
         /// <summary>True when no user is there to see a dialog; the host sets it.</summary>
         public static bool IsRunningHeadless { get; set; }
+        /// <summary>True while a command runs scripted: its prompts are answered on the command line, not in dialogs.</summary>
+        public static bool InScriptedCommand { get; private set; }
 
         public static void Write(string message) { Console.Out.Write(message); }
         public static void WriteLine(string message) { Console.Out.WriteLine(message); }
@@ -36,7 +38,16 @@ namespace Rhino
             if (echo)
                 WriteLine("Command: " + command.EnglishName);
             RhinoDoc doc = RhinoDoc.ActiveDoc ?? RhinoDoc.Create(null);
-            Result result = command.Run(doc, mode);
+            InScriptedCommand = mode == RunMode.Scripted;
+            Result result;
+            try
+            {
+                result = command.Run(doc, mode);
+            }
+            finally
+            {
+                InScriptedCommand = false;
+            }
             if (echo)
                 WriteLine(command.EnglishName + ": " + result);
             return result == Result.Success;

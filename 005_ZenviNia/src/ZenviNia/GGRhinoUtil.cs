@@ -4,6 +4,7 @@ using Rhino.Commands;
 using Rhino.PlugIns;
 using Licensing;
 using ZenviNia.Forms;
+using ZenviNia.Ifc;
 
 namespace ZenviNia
 {
@@ -88,10 +89,53 @@ namespace ZenviNia
             RhinoApp.WriteLine("Nothing selected");
             return (int)Result.Nothing;
         }
+        /// <summary>
+        /// Asks for an ISM repository and for the IFC file to write, and converts the one into the
+        /// other.
+        /// </summary>
         internal bool ConvertToIFC()
         {
-            RhinoApp.WriteLine("No " + ggPluginAssembly.mStrModelType + " model loaded");
-            return false;
+            bool interactive = !RhinoApp.InScriptedCommand;
+            string ismFile = askFileName(false, ggPluginAssembly.mStrModelType + " repository to convert", ggPluginAssembly.dlgFileDesc, interactive);
+            if (string.IsNullOrEmpty(ismFile))
+                return false;
+            string ifcFile = askFileName(true, "IFC file to write", mIfcFilter, interactive);
+            if (string.IsNullOrEmpty(ifcFile))
+                return false;
+            try
+            {
+                IfcProject project = IfcProject.LoadFromIsmRepository(ismFile);
+                project.Database.WriteFile(ifcFile);
+            }
+            catch (Exception e)
+            {
+                RhinoApp.WriteLine("Cannot convert " + ismFile + ": " + e.Message);
+                return false;
+            }
+            RhinoApp.WriteLine("Wrote " + ifcFile);
+            return true;
+        }
+        internal static string mIfcFilter = "IFC (*.ifc)|*.ifc";
+        /// <summary>
+        /// A file name: a Windows Forms dialog when interactive, a prompt on the command line when
+        /// scripted. Empty, with a message, when cancelled.
+        /// </summary>
+        internal static string askFileName(bool save, string prompt, string filter, bool interactive)
+        {
+            string fileName = "";
+            if (interactive)
+            {
+                System.Windows.Forms.FileDialog dialog = save ? (System.Windows.Forms.FileDialog)new System.Windows.Forms.SaveFileDialog() : new System.Windows.Forms.OpenFileDialog();
+                dialog.Title = prompt;
+                dialog.Filter = filter;
+                if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                    fileName = dialog.FileName;
+            }
+            else
+                Rhino.Input.RhinoGet.GetString(prompt, false, ref fileName);
+            if (string.IsNullOrEmpty(fileName))
+                RhinoApp.WriteLine(prompt + ": cancelled");
+            return fileName;
         }
         internal bool convertFromIFC()
         {

@@ -8,27 +8,17 @@ using ZenviNia.STEP;
 namespace ZenviNia.Ifc
 {
     [Serializable]
-    public class IfcStructuralLoadCase : IfcStructuralLoadGroup
+    public partial class IfcStructuralLoadCase : IfcStructuralLoadGroup
     {
         /// <summary>
         /// Before IFC4X3 the STEP class name is the type name upper-cased without its first three
         /// characters, so "IfcStructuralLoadCase" is written as "STRUCTURALLOADCASE".
         /// </summary>
-        public override string StepClassName { get { return dsq.mRelease < ReleaseVersion.IFC4X3 ? GetType().Name.ToUpper().Substring(3) : base.StepClassName; } }
+        public override string StepClassName { get { return Database.mRelease < ReleaseVersion.IFC4X3 ? GetType().Name.ToUpper().Substring(3) : base.StepClassName; } }
         internal Tuple<double, double, double> mSelfWeightCoefficients = null;
         internal int mID;
-        internal ZenviNia.Structure.StructLoads.StructLoadCase mLoadCase;
         public Tuple<double, double, double> SelfWeightCoefficients { get { return mSelfWeightCoefficients; } set { mSelfWeightCoefficients = value; } }
         internal IfcStructuralLoadCase() : base() { }
-        /// <summary>
-        /// Only the self-weight coefficients are copied here; ID and the linked analysis load case
-        /// keep their defaults.
-        /// </summary>
-        internal IfcStructuralLoadCase(DatabaseIfc db, IfcStructuralLoadCase c, DuplicateOptions options) : base(db, c, options) 
-        {
-            // Tuple is immutable, so both instances can hold the same reference.
-            mSelfWeightCoefficients = c.mSelfWeightCoefficients;
-        }
         public IfcStructuralLoadCase(IfcStructuralAnalysisModel model, string name) : base(model, name, IfcLoadGroupTypeEnum.LOAD_CASE)
         {
             // Every new load case gets its own group-assignment relationship, named after the case
@@ -44,9 +34,9 @@ namespace ZenviNia.Ifc
             return base.BuildStringSTEP(release) + (release < ReleaseVersion.IFC4X3 ? "" : 
                 (mSelfWeightCoefficients != null ? ",(" + ParserSTEP.DoubleToString(mSelfWeightCoefficients.Item1) + "," + ParserSTEP.DoubleToString(mSelfWeightCoefficients.Item2) + "," + ParserSTEP.DoubleToString(mSelfWeightCoefficients.Item3) + ")" : ",*"));
         }
-        internal override void parse(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+        internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
         {
-            base.parse(str, ref pos, release, len, dictionary);
+            base.parseSTEP(str, ref pos, release, len, dictionary);
             // One more field is always consumed after the base attributes. Only a bracketed list
             // sets the coefficients; any other token leaves them null.
             string attr1 = ParserSTEP.StripField(str, ref pos, len);

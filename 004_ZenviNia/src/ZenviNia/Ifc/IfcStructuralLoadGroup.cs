@@ -8,7 +8,7 @@ using ZenviNia.STEP;
 namespace ZenviNia.Ifc
 {
     [Serializable]
-    public class IfcStructuralLoadGroup : IfcGroup
+    public partial class IfcStructuralLoadGroup : IfcGroup
     {
         internal IfcLoadGroupTypeEnum mPredefinedType;
         internal IfcActionTypeEnum mActionType;
@@ -26,29 +26,13 @@ namespace ZenviNia.Ifc
         /// <summary>
         /// With no database the value is validated against IFC4X3 rules.
         /// </summary>
-        public IfcLoadGroupTypeEnum PredefinedType { get { return mPredefinedType; } set { mPredefinedType = validPredefinedType(value, dsq == null ? ReleaseVersion.IFC4X3 : dsq.Release); } }
+        public IfcLoadGroupTypeEnum PredefinedType { get { return mPredefinedType; } set { mPredefinedType = validPredefinedType(value, Database == null ? ReleaseVersion.IFC4X3 : Database.Release); } }
         public IfcActionTypeEnum ActionType { get { return mActionType; } set { mActionType = value; } }
         public IfcActionSourceTypeEnum ActionSource { get { return mActionSource; } set { mActionSource = value; } }
         public double Coefficient { get { return mCoefficient; } set { mCoefficient = value; } }
         public string Purpose { get { return mPurpose; } set { mPurpose = value; } }
         internal IfcStructuralLoadGroup() : base() { }
-        internal IfcStructuralLoadGroup(DatabaseIfc db, IfcStructuralLoadGroup c, DuplicateOptions options) : base(db, c, options)
-        {
-            // This goes through the property setter, so the type is validated against the target
-            // database's release.
-            PredefinedType = c.PredefinedType;
-            mActionType = c.mActionType;
-            mActionSource = c.mActionSource;
-            mCoefficient = c.mCoefficient;
-            mPurpose = c.mPurpose;
-            // Each source analysis model is duplicated into the target database, and this group is
-            // registered with the copy.
-            foreach (IfcStructuralAnalysisModel sa in c.mLoadGroupFor)
-                db.Factory.Duplicate(sa, options).addResultGroup(this);
-            if (mSourceOfResultGroup != null)
-                db.Factory.duplicate(mSourceOfResultGroup, options);
-        }
-        public IfcStructuralLoadGroup(IfcStructuralAnalysisModel sm, string name, IfcLoadGroupTypeEnum type) : base(sm.dsq, name)
+        public IfcStructuralLoadGroup(IfcStructuralAnalysisModel sm, string name, IfcLoadGroupTypeEnum type) : base(sm.Database, name)
         {
             mLoadGroupFor.Add(sm);
             sm.addResultGroup(this);
@@ -61,7 +45,7 @@ namespace ZenviNia.Ifc
         /// gives {A}×1.2 and {B,C,D}×1.5. Equal factors that are not adjacent form separate
         /// relationships.
         /// </summary>
-        public IfcStructuralLoadGroup(IfcStructuralAnalysisModel sm, string name, List<double> factors, List<IfcStructuralLoadGroup> cases, bool ULS) : base(sm.dsq, name)
+        public IfcStructuralLoadGroup(IfcStructuralAnalysisModel sm, string name, List<double> factors, List<IfcStructuralLoadGroup> cases, bool ULS) : base(sm.Database, name)
         {
             PredefinedType = IfcLoadGroupTypeEnum.LOAD_COMBINATION;
             sm.addResultGroup(this);
@@ -73,7 +57,7 @@ namespace ZenviNia.Ifc
                 for (int i = 0; i < cases.Count; i++)
                 {
                     double d = factors.Count > i ? factors[i] : factor;
-                    if (Math.Abs(d - factor) > dsq.Tolerance)
+                    if (Math.Abs(d - factor) > Database.Tolerance)
                     {
                         new IfcRelAssignsToGroupByFactor(related, this, factor);
                         related = new List<IfcObjectDefinition>();
@@ -87,6 +71,15 @@ namespace ZenviNia.Ifc
             }
             else
                 new IfcRelAssignsToGroupByFactor(cases.ConvertAll(x => (IfcObjectDefinition)x), this, 1);
+        }
+        /// <summary>
+        /// LOAD_COMBINATION_GROUP exists only in IFC2x3; later releases take it as NOTDEFINED.
+        /// </summary>
+        internal static IfcLoadGroupTypeEnum validPredefinedType(IfcLoadGroupTypeEnum type, ReleaseVersion release)
+        {
+            if (type == IfcLoadGroupTypeEnum.LOAD_COMBINATION_GROUP && release > ReleaseVersion.IFC2x3)
+                return IfcLoadGroupTypeEnum.NOTDEFINED;
+            return type;
         }
         protected override bool DisposeWorker(bool children)
         {
@@ -102,9 +95,9 @@ namespace ZenviNia.Ifc
             // coefficient, purpose.
             return base.BuildStringSTEP(release) + ",." + mPredefinedType.ToString() + ".,." + mActionType.ToString() + ".,." + mActionSource.ToString() + ".," + ParserSTEP.DoubleOptionalToString(mCoefficient) + (string.IsNullOrEmpty(mPurpose) ? ",$" : ",'" + ParserSTEP.Encode(mPurpose) + "'");
         }
-        internal override void parse(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+        internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
         {
-            base.parse(str, ref pos, release, len, dictionary);
+            base.parseSTEP(str, ref pos, release, len, dictionary);
             // Dots are stripped and case is ignored. On an unrecognised value, TryParse sets the
             // field to the enum's default (zero) value.
             Enum.TryParse<IfcLoadGroupTypeEnum>(ParserSTEP.StripField(str, ref pos, len).Replace("."  , ""), true, out mPredefinedType);
@@ -114,111 +107,5 @@ namespace ZenviNia.Ifc
             mPurpose = ParserSTEP.Decode(ParserSTEP.StripString(str, ref pos, len));
         }
 
-        /// <summary>
-        /// Only LOAD_CASE groups create an ISM load case, keyed by GlobalId. The returned list is
-        /// not filled here.
-        /// </summary>
-        internal List<Bentley.Structural.Ism.Api_8_0.IIsmObject> ExportToIsmObjects(Bentley.Structural.Ism.Api_8_0.IIsmApi ism, Bentley.Structural.Ism.Api_8_0.IIsmModel model, Rhino.Geometry.Transform t)
-        {
-            List<Bentley.Structural.Ism.Api_8_0.IIsmObject> ret = new List<Bentley.Structural.Ism.Api_8_0.IIsmObject>();
-
-            Bentley.Structural.Ism.Api_8_0.IIsmLoadCase smCase = mPredefinedType == IfcLoadGroupTypeEnum.LOAD_CASE ? model.AddLoadCase(GlobalId) : null;
-            if (smCase != null)
-            {
-                smCase.Name = Name;
-                smCase.LoadCause = ToIsmLoadCause(mActionSource);
-                IfcStructuralLoadCase classicIFC = this as IfcStructuralLoadCase;
-                if(classicIFC != null)
-                {
-                    Rhino.Geometry.Vector3d selfweight = classicIFC.SelfWeightVector;
-                    // Only the flag is transferred, not the coefficient values. A vector no longer
-                    // than the tolerance counts as no self-weight.
-                    if (selfweight.Length > dsq.Tolerance)
-                        smCase.IncludesSelfWeightLoads = true;
-                }
-                // Gathers actions from every grouping relationship; members that are not
-                // structural actions are skipped.
-                foreach (IfcStructuralAction s in mIsGroupedBy.SelectMany(x => x.RelatedObjects).OfType<IfcStructuralAction>())
-                    s.exportAction(smCase);
-            }
-            return ret;
-        }
-
-        /// <summary>
-        /// Sources with no case below map to ismLUOther.
-        /// </summary>
-        internal static Bentley.Structural.Ism.Api_8_0.IsmLoadCause ToIsmLoadCause(IfcActionSourceTypeEnum aa)
-        {
-            switch (aa)
-            {
-                default:
-                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLUOther;
-                case IfcActionSourceTypeEnum.DEAD_G:
-                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLUPermanent;
-                case IfcActionSourceTypeEnum.LIVE_Q:
-                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLULive;
-                case IfcActionSourceTypeEnum.SNOW_S:
-                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLUSnow;
-                case IfcActionSourceTypeEnum.WIND_W:
-                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLUWind;
-                case IfcActionSourceTypeEnum.PRESTRESSING_P:
-                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLUPrestress;
-                case IfcActionSourceTypeEnum.SETTLEMENT_U:
-                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLUSupportSettlement;
-                case IfcActionSourceTypeEnum.TEMPERATURE_T:
-                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLUTemperatureRise;
-                case IfcActionSourceTypeEnum.EARTHQUAKE_E:
-                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLUEarthquake;
-            }
-        }
-
-        /// <summary>
-        /// An integer Description takes precedence over index, but only when m_LoadCases has
-        /// nothing at that number. An existing case is returned as is, without exporting actions
-        /// again.
-        /// </summary>
-        internal int GetOrCreateLoadCase(ZenviNia.Structure.StructureAnalysisModel sm, int index)
-        {
-            IfcStructuralLoadCase classicIFC = this as IfcStructuralLoadCase;
-            Rhino.Geometry.Vector3d sw = classicIFC == null ? Rhino.Geometry.Vector3d.Zero : classicIFC.SelfWeightVector;
-            int ind = index;
-            if(int.TryParse(Description, out int descriptionIndex))
-            {
-                if(sm.StaadModel.m_LoadCases[descriptionIndex] == null)
-                    ind = descriptionIndex;
-            }
-            ZenviNia.Structure.StructLoads.StructLoadCase lc = sm.StaadModel.m_LoadCases[ind];
-            if (lc != null)
-                return sm.StaadModel.m_LoadCases.indexOf(ind);
-            lc = new ZenviNia.Structure.StructLoads.StructLoadCase(ind, Name, ZenviNia.Structure.StructLoads.StructLoadCase.TypeFromActionSource(mActionSource), false) { Description = Description };
-            // Only a non-zero Z component adds a gravity load; X or Y alone add nothing. sw is
-            // Zero unless this is an IfcStructuralLoadCase, so classicIFC is non-null inside.
-            if (Math.Abs(sw.Z) > 0)
-            {
-                ZenviNia.Structure.StructLoads.StructLoadGravity load = new ZenviNia.Structure.StructLoads.StructLoadGravity(" - Self weight", index, classicIFC.SelfWeightVector) { Name = Name };
-                load.m_LoadCaseNatural = sm.StaadModel.m_LoadNaturals.indexOf(1);
-                sm.StaadModel.m_LoadNaturals.Add(load);
-            }
-
-            // Must be added before the final indexOf lookup, which otherwise would not find ind.
-            sm.StaadModel.m_LoadCases.Add(lc);
-            if (classicIFC != null)
-                classicIFC.mLoadCase = lc;
-
-            // Without a unit assignment, ForceConversions keeps its own defaults.
-            IfcStructuralAction.ForceConversions forceconversions = new IfcStructuralAction.ForceConversions();
-            IfcUnitAssignment ua = dsq.Context.UnitsInContext;
-            if (ua != null)
-            {
-                forceconversions.siForce = ua.ScaleSI(IfcUnitEnum.FORCEUNIT);
-                forceconversions.siTorque = ua.ScaleSI(IfcDerivedUnitEnum.TORQUEUNIT);
-                forceconversions.siLinearConversion = ua.ScaleSI(IfcDerivedUnitEnum.LINEARFORCEUNIT);
-                forceconversions.siPlanarConversion = ua.ScaleSI(IfcDerivedUnitEnum.PLANARFORCEUNIT);
-            }
-            // Actions are snapshotted into a list before export.
-            foreach (IfcStructuralAction s in mIsGroupedBy.SelectMany(x => x.RelatedObjects).OfType<IfcStructuralAction>().ToList())
-                s.exportAction(lc, forceconversions);
-            return sm.StaadModel.m_LoadCases.indexOf(ind);
-        }
     }
 }

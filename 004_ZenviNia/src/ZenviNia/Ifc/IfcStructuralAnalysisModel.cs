@@ -1,0 +1,326 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Geometry;
+using ZenviNia.STEP;
+
+namespace ZenviNia.Ifc
+{
+	/// <summary>A structural analysis model: the point connections and members grouped in it, and the load groups it is loaded by.</summary>
+	[Serializable]
+	public partial class IfcStructuralAnalysisModel : IfcSystem
+	{
+		internal IfcAnalysisModelTypeEnum mPredefinedType = IfcAnalysisModelTypeEnum.NOTDEFINED;
+		internal List<IfcStructuralLoadGroup> mLoadedBy = new List<IfcStructuralLoadGroup>();
+		internal IfcObjectPlacement mSharedPlacement = null;
+		internal List<IfcStructuralPointConnection> mPoints = new List<IfcStructuralPointConnection>();
+		public IfcAnalysisModelTypeEnum PredefinedType { get { return mPredefinedType; } set { mPredefinedType = value; } }
+		public List<IfcStructuralLoadGroup> LoadedBy { get { return mLoadedBy; } }
+		public IfcObjectPlacement SharedPlacement { get { return mSharedPlacement; } set { mSharedPlacement = value; } }
+		internal IfcStructuralAnalysisModel() : base() { }
+		public IfcStructuralAnalysisModel(IfcSpatialElement building, string name, IfcAnalysisModelTypeEnum type) : base(building.Database, name)
+		{
+			mPredefinedType = type;
+			mSharedPlacement = building.ObjectPlacement;
+		}
+		/// <summary>The items grouped in this model.</summary>
+		public IEnumerable<IfcStructuralItem> Items { get { return mIsGroupedBy.SelectMany(x => x.RelatedObjects).OfType<IfcStructuralItem>(); } }
+		internal void addItem(IfcStructuralItem item)
+		{
+			if (mIsGroupedBy.Count == 0)
+				new IfcRelAssignsToGroup(this);
+			mIsGroupedBy[0].addRelated(item);
+			if (item is IfcStructuralPointConnection point)
+				mPoints.Add(point);
+		}
+		internal void addResultGroup(IfcStructuralLoadGroup group)
+		{
+			mLoadedBy.Add(group);
+		}
+		/// <summary>The point connection within tol of point, or a new one there with the condition.</summary>
+		internal IfcStructuralPointConnection FindOrCreatePoint(Point3d point, IfcBoundaryCondition condition, double tol)
+		{
+			IfcStructuralPointConnection found = mPoints.FirstOrDefault(x => x.Location.DistanceTo(point) <= tol);
+			if (found != null)
+				return found;
+			return new IfcStructuralPointConnection(this, "", new IfcVertexPoint(new IfcCartesianPoint(Database, point))) { AppliedCondition = condition };
+		}
+		protected override string BuildStringSTEP(ReleaseVersion release)
+		{
+			return base.BuildStringSTEP(release) + ",." + mPredefinedType + ".,$," + (mLoadedBy.Count == 0 ? "$" : ParserSTEP.ListLinksToString(mLoadedBy)) + ",$," + ParserSTEP.ObjToLinkString(mSharedPlacement);
+		}
+		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+		{
+			base.parseSTEP(str, ref pos, release, len, dictionary);
+			Enum.TryParse(ParserSTEP.StripEnum(str, ref pos, len), true, out mPredefinedType);
+			ParserSTEP.StripField(str, ref pos, len);
+			mLoadedBy = ParserSTEP.StripListLink(str, ref pos, len).ConvertAll(x => dictionary[x] as IfcStructuralLoadGroup);
+			ParserSTEP.StripField(str, ref pos, len);
+			mSharedPlacement = dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcObjectPlacement;
+		}
+	}
+
+	/// <summary>A member or connection of an analysis model; its shape is a topology representation.</summary>
+	[Serializable]
+	public abstract partial class IfcStructuralItem : IfcProduct
+	{
+		internal List<IfcRelConnectsStructuralActivity> mAssignedStructuralActivity = new List<IfcRelConnectsStructuralActivity>();
+		protected IfcStructuralItem() : base() { }
+		protected IfcStructuralItem(IfcStructuralAnalysisModel model) : base(model.Database, model.SharedPlacement) { model.addItem(this); }
+		/// <summary>This item's analysis model.</summary>
+		public IfcStructuralAnalysisModel AnalysisModel { get { return mHasAssignments.OfType<IfcRelAssignsToGroup>().Select(x => x.RelatingGroup).OfType<IfcStructuralAnalysisModel>().FirstOrDefault(); } }
+	}
+	[Serializable]
+	public abstract partial class IfcStructuralConnection : IfcStructuralItem
+	{
+		internal IfcBoundaryCondition mAppliedCondition = null;
+		internal List<IfcRelConnectsStructuralMember> mConnectsStructuralMembers = new List<IfcRelConnectsStructuralMember>();
+		public IfcBoundaryCondition AppliedCondition { get { return mAppliedCondition; } set { mAppliedCondition = value; } }
+		public List<IfcRelConnectsStructuralMember> ConnectsStructuralMembers { get { return mConnectsStructuralMembers; } }
+		protected IfcStructuralConnection() : base() { }
+		protected IfcStructuralConnection(IfcStructuralAnalysisModel model) : base(model) { }
+		protected override string BuildStringSTEP(ReleaseVersion release)
+		{
+			return base.BuildStringSTEP(release) + "," + ParserSTEP.ObjToLinkString(mAppliedCondition);
+		}
+		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+		{
+			base.parseSTEP(str, ref pos, release, len, dictionary);
+			mAppliedCondition = dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcBoundaryCondition;
+		}
+	}
+	/// <summary>A node of the analysis model at a vertex.</summary>
+	[Serializable]
+	public partial class IfcStructuralPointConnection : IfcStructuralConnection
+	{
+		internal IfcStructuralPointConnection() : base() { }
+		public IfcStructuralPointConnection(IfcStructuralAnalysisModel model, string name, IfcVertexPoint point) : base(model)
+		{
+			Name = name;
+			Representation = new IfcProductDefinitionShape(new IfcTopologyRepresentation(Database.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Reference), point));
+		}
+		/// <summary>The vertex the connection stands at.</summary>
+		public IfcVertexPoint Vertex { get { return Representation?.Representations.SelectMany(x => x.Items).OfType<IfcVertexPoint>().FirstOrDefault(); } }
+		public Point3d Location { get { return Vertex.VertexGeometry.Location; } }
+		protected override string BuildStringSTEP(ReleaseVersion release)
+		{
+			return base.BuildStringSTEP(release) + ",$";
+		}
+		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+		{
+			base.parseSTEP(str, ref pos, release, len, dictionary);
+			ParserSTEP.StripField(str, ref pos, len);
+		}
+	}
+	[Serializable]
+	public abstract partial class IfcStructuralMember : IfcStructuralItem
+	{
+		internal List<IfcRelConnectsStructuralMember> mConnectedBy = new List<IfcRelConnectsStructuralMember>();
+		public List<IfcRelConnectsStructuralMember> ConnectedBy { get { return mConnectedBy; } }
+		protected IfcStructuralMember() : base() { }
+		protected IfcStructuralMember(IfcStructuralAnalysisModel model) : base(model) { }
+		/// <summary>The physical element this member stands for.</summary>
+		public IfcProduct Element { get { return mHasAssignments.OfType<IfcRelAssignsToProduct>().Select(x => x.RelatingProduct).FirstOrDefault(); } }
+	}
+	/// <summary>A member along an edge between two point connections.</summary>
+	[Serializable]
+	public partial class IfcStructuralCurveMember : IfcStructuralMember
+	{
+		/// <summary>What holds at one end of the member: the condition of its connection to the point.</summary>
+		public class ExtremityAttributes
+		{
+			public IfcBoundaryCondition Condition { get; set; }
+			public ExtremityAttributes() { }
+		}
+		internal IfcStructuralCurveMemberTypeEnum mPredefinedType = IfcStructuralCurveMemberTypeEnum.RIGID_JOINED_MEMBER;
+		internal IfcDirection mAxis = null;
+		public IfcStructuralCurveMemberTypeEnum PredefinedType { get { return mPredefinedType; } set { mPredefinedType = value; } }
+		public IfcDirection Axis { get { return mAxis; } }
+		internal IfcStructuralCurveMember() : base() { }
+		/// <summary>Axis is the section's depth direction: the element's, or else world Z (world X for a vertical member).</summary>
+		public IfcStructuralCurveMember(IfcStructuralAnalysisModel model, IfcElement element, IfcStructuralPointConnection start, ExtremityAttributes startAttributes, IfcStructuralPointConnection end, ExtremityAttributes endAttributes) : base(model)
+		{
+			DatabaseIfc db = model.Database;
+			Vector3d along = end.Location - start.Location;
+			Vector3d axis = element == null ? Vector3d.ZAxis : element.ObjectPlacement.getPlacement().YAxis;
+			if (Vector3d.CrossProduct(along, axis).Length < db.Tolerance)
+				axis = Vector3d.XAxis;
+			mAxis = new IfcDirection(db, axis);
+			Representation = new IfcProductDefinitionShape(new IfcTopologyRepresentation(db.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Reference), new IfcEdge(start.Vertex, end.Vertex)));
+			new IfcRelConnectsStructuralMember(this, start, startAttributes?.Condition);
+			new IfcRelConnectsStructuralMember(this, end, endAttributes?.Condition);
+			if (element != null)
+				new IfcRelAssignsToProduct(this, element);
+		}
+		/// <summary>The point connections at its ends, start first.</summary>
+		public List<IfcStructuralPointConnection> Points { get { return mConnectedBy.Select(x => x.RelatedStructuralConnection).OfType<IfcStructuralPointConnection>().ToList(); } }
+		protected override string BuildStringSTEP(ReleaseVersion release)
+		{
+			return base.BuildStringSTEP(release) + ",." + mPredefinedType + ".," + ParserSTEP.ObjToLinkString(mAxis);
+		}
+		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+		{
+			base.parseSTEP(str, ref pos, release, len, dictionary);
+			Enum.TryParse(ParserSTEP.StripEnum(str, ref pos, len), true, out mPredefinedType);
+			mAxis = dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcDirection;
+		}
+	}
+	/// <summary>A planar member of the analysis model.</summary>
+	[Serializable]
+	public partial class IfcStructuralSurfaceMember : IfcStructuralMember
+	{
+		internal IfcStructuralSurfaceMemberTypeEnum mPredefinedType = IfcStructuralSurfaceMemberTypeEnum.SHELL;
+		internal double mThickness = double.NaN;
+		internal IfcStructuralSurfaceMember() : base() { }
+		protected override string BuildStringSTEP(ReleaseVersion release)
+		{
+			return base.BuildStringSTEP(release) + ",." + mPredefinedType + ".," + ParserSTEP.DoubleOptionalToString(mThickness);
+		}
+		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+		{
+			base.parseSTEP(str, ref pos, release, len, dictionary);
+			Enum.TryParse(ParserSTEP.StripEnum(str, ref pos, len), true, out mPredefinedType);
+			mThickness = ParserSTEP.StripDouble(str, ref pos, len);
+		}
+	}
+
+	/// <summary>A member connected to a connection, with the condition that holds there.</summary>
+	[Serializable]
+	public partial class IfcRelConnectsStructuralMember : IfcRelationship
+	{
+		internal IfcStructuralMember mRelatingStructuralMember = null;
+		internal IfcStructuralConnection mRelatedStructuralConnection = null;
+		internal IfcBoundaryCondition mAppliedCondition = null;
+		public IfcStructuralMember RelatingStructuralMember { get { return mRelatingStructuralMember; } }
+		public IfcStructuralConnection RelatedStructuralConnection { get { return mRelatedStructuralConnection; } }
+		public IfcBoundaryCondition AppliedCondition { get { return mAppliedCondition; } }
+		internal IfcRelConnectsStructuralMember() : base() { }
+		public IfcRelConnectsStructuralMember(IfcStructuralMember member, IfcStructuralConnection connection, IfcBoundaryCondition condition) : base(member.Database)
+		{
+			mAppliedCondition = condition;
+			connect(member, connection);
+		}
+		void connect(IfcStructuralMember member, IfcStructuralConnection connection)
+		{
+			mRelatingStructuralMember = member;
+			mRelatedStructuralConnection = connection;
+			member.mConnectedBy.Add(this);
+			connection.mConnectsStructuralMembers.Add(this);
+		}
+		protected override string BuildStringSTEP(ReleaseVersion release)
+		{
+			return base.BuildStringSTEP(release) + "," + ParserSTEP.ObjToLinkString(mRelatingStructuralMember) + "," + ParserSTEP.ObjToLinkString(mRelatedStructuralConnection) + "," + ParserSTEP.ObjToLinkString(mAppliedCondition) + ",$,$,$";
+		}
+		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+		{
+			base.parseSTEP(str, ref pos, release, len, dictionary);
+			IfcStructuralMember member = dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcStructuralMember;
+			connect(member, dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcStructuralConnection);
+			mAppliedCondition = dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcBoundaryCondition;
+			for (int i = 0; i < 3; i++)
+				ParserSTEP.StripField(str, ref pos, len);
+		}
+	}
+	/// <summary>An activity acting on an item.</summary>
+	[Serializable]
+	public partial class IfcRelConnectsStructuralActivity : IfcRelationship
+	{
+		internal IfcStructuralItem mRelatingElement = null;
+		internal IfcStructuralActivity mRelatedStructuralActivity = null;
+		internal IfcRelConnectsStructuralActivity() : base() { }
+		public IfcRelConnectsStructuralActivity(IfcStructuralItem item, IfcStructuralActivity activity) : base(item.Database) { connect(item, activity); }
+		void connect(IfcStructuralItem item, IfcStructuralActivity activity)
+		{
+			mRelatingElement = item;
+			mRelatedStructuralActivity = activity;
+			item.mAssignedStructuralActivity.Add(this);
+			activity.mAssignedToStructuralItem = this;
+		}
+		protected override string BuildStringSTEP(ReleaseVersion release)
+		{
+			return base.BuildStringSTEP(release) + "," + ParserSTEP.ObjToLinkString(mRelatingElement) + "," + ParserSTEP.ObjToLinkString(mRelatedStructuralActivity);
+		}
+		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+		{
+			base.parseSTEP(str, ref pos, release, len, dictionary);
+			IfcStructuralItem item = dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcStructuralItem;
+			connect(item, dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcStructuralActivity);
+		}
+	}
+
+	/// <summary>The condition at a support or a member end.</summary>
+	[Serializable]
+	public abstract partial class IfcBoundaryCondition : BaseClassIfc
+	{
+		internal string mName = "";
+		public string Name { get { return mName; } set { mName = value ?? ""; } }
+		protected IfcBoundaryCondition() : base() { }
+		protected IfcBoundaryCondition(DatabaseIfc db, string name) : base(db) { Name = name; }
+		protected override string BuildStringSTEP(ReleaseVersion release)
+		{
+			return "," + ParserSTEP.StringOptional(mName);
+		}
+		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+		{
+			mName = ParserSTEP.Decode(ParserSTEP.StripString(str, ref pos, len));
+		}
+	}
+
+	/// <summary>Results of analysing a load group.</summary>
+	[Serializable]
+	public partial class IfcStructuralResultGroup : IfcGroup
+	{
+		internal IfcStructuralResultGroup() : base() { }
+		protected override string BuildStringSTEP(ReleaseVersion release)
+		{
+			return base.BuildStringSTEP(release) + ",.NOTDEFINED.,$,.F.";
+		}
+		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+		{
+			base.parseSTEP(str, ref pos, release, len, dictionary);
+			for (int i = 0; i < 3; i++)
+				ParserSTEP.StripField(str, ref pos, len);
+		}
+	}
+
+	/// <summary>An edge between two vertices.</summary>
+	[Serializable]
+	public partial class IfcEdge : IfcRepresentationItem
+	{
+		internal IfcVertex mEdgeStart = null, mEdgeEnd = null;
+		public IfcVertex EdgeStart { get { return mEdgeStart; } }
+		public IfcVertex EdgeEnd { get { return mEdgeEnd; } }
+		internal IfcEdge() : base() { }
+		public IfcEdge(IfcVertex start, IfcVertex end) : base(start.Database)
+		{
+			mEdgeStart = start;
+			mEdgeEnd = end;
+		}
+		protected override string BuildStringSTEP(ReleaseVersion release)
+		{
+			return "," + ParserSTEP.ObjToLinkString(mEdgeStart) + "," + ParserSTEP.ObjToLinkString(mEdgeEnd);
+		}
+		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+		{
+			mEdgeStart = dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcVertex;
+			mEdgeEnd = dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcVertex;
+		}
+	}
+}
+
+namespace ZenviNia.Ifc
+{
+	/// <summary>The topology of an analysis item: a vertex or an edge.</summary>
+	[Serializable]
+	public partial class IfcTopologyRepresentation : IfcShapeModel
+	{
+		internal IfcTopologyRepresentation() : base() { }
+		public IfcTopologyRepresentation(IfcGeometricRepresentationContext context, IfcRepresentationItem item) : base(context)
+		{
+			mRepresentationIdentifier = context.mContextIdentifier;
+			mRepresentationType = item is IfcEdge ? "Edge" : "Vertex";
+			mItems.Add(item);
+		}
+	}
+}
