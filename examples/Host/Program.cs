@@ -2,6 +2,7 @@
 // plug-in as Rhino would, then takes its arguments in order:
 //   NAME                       run the command NAME (interactive); -NAME runs it scripted
 //   --import FILE              open FILE through the file-import plug-in
+//   --save FILE, --open FILE   save the document, open a saved one
 //   --plugin-object            ask the plug-in for the object that other plug-ins reach
 //   --gh COMPONENT [IN=VALUE]  load the Grasshopper add-on and solve COMPONENT with its inputs
 //   --headless                 (first) run as a Rhino with no user to see a dialog
@@ -47,6 +48,10 @@ static class Program
         {
             if (args[i] == "--import")
                 ok &= doc.Import(args[++i]);
+            else if (args[i] == "--save")
+                ok &= doc.Write3dmFile(args[++i], new Rhino.FileIO.FileWriteOptions());
+            else if (args[i] == "--open")
+                doc = RhinoDoc.Open(args[++i]);
             else if (args[i] == "--plugin-object")
             {
                 object o = RhinoApp.GetPlugInObject(new Guid("0409033F-DA62-4A64-9EEC-B6ED8F6F5B9A"));

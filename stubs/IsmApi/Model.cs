@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace Bentley.Structural.Ism.Api_8_0
 {
 	public enum IsmSectionShape { IShape, Rectangle, Circle }
-	public enum IsmLoadCaseType { Dead, Live, Wind, Snow, Seismic, Other }
+	public enum IsmLoadCause { ismLUOther, ismLUPermanent, ismLULive, ismLUSnow, ismLUWind, ismLUPrestress, ismLUSupportSettlement, ismLUTemperatureRise, ismLUEarthquake }
 	public enum IsmPlacementPoint { Centroid, TopLeft, TopCenter, TopRight, MiddleLeft, MiddleRight, BottomLeft, BottomCenter, BottomRight }
 	public enum IsmCurveMemberUse { Girder, Column, Brace, Post, Joist, Other }
 	public enum IsmLoadResistance { TensionAndCompression, CompressionOnly, TensionOnly, CableOnly }
@@ -29,6 +29,8 @@ namespace Bentley.Structural.Ism.Api_8_0
 		IList<IIsmRebarCage> GetRebarCages();
 		/// <summary>Adds a story, steel, concrete, section, load case, curve or surface member, single rebar or rebar cage.</summary>
 		void Add(IIsmObject item);
+		/// <summary>A new load case with that id, added to the model.</summary>
+		IIsmLoadCase AddLoadCase(string id);
 	}
 
 	public interface IIsmObject { string Id { get; } }
@@ -40,7 +42,12 @@ namespace Bentley.Structural.Ism.Api_8_0
 	public interface IIsmSection : IIsmObject { string Name { get; } IsmSectionShape Shape { get; } double Depth { get; } double Width { get; } double FlangeThickness { get; } double WebThickness { get; } }
 	public interface IIsmParametricSection : IIsmSection { }
 	public interface IIsmTableSection : IIsmSection { string TableName { get; } }
-	public interface IIsmLoadCase : IIsmObject { string Name { get; } IsmLoadCaseType LoadType { get; } }
+	public interface IIsmLoadCase : IIsmObject { string Name { get; set; } IsmLoadCause LoadCause { get; set; } bool IncludesSelfWeightLoads { get; set; } IList<IIsmLoad> Loads { get; } }
+	public interface IIsmLoad : IIsmObject { }
+	/// <summary>A force and a moment at a node, in global directions.</summary>
+	public interface IIsmPointLoad : IIsmLoad { IIsmNode Node { get; } IIsmPoint3D Force { get; } IIsmPoint3D Moment { get; } }
+	/// <summary>A uniform force per length along a member, in global directions.</summary>
+	public interface IIsmLinearLoad : IIsmLoad { IIsmCurveMember Member { get; } IIsmPoint3D Force { get; } }
 	public interface IIsmPoint3D { double X { get; } double Y { get; } double Z { get; } }
 	public interface IIsmNode : IIsmObject { string Name { get; } IIsmPoint3D Location { get; } }
 	public interface IIsmCurve3D { IIsmPoint3D StartPoint { get; } IIsmPoint3D EndPoint { get; } }
@@ -118,6 +125,12 @@ namespace Bentley.Structural.Ism.Api_8_0
 		public IList<IIsmSurfaceMember> GetSurfaceMembers() => SurfaceMembers;
 		public IEnumerable<IIsmSingleRebar> GetSingleRebars() => SingleRebars;
 		public IList<IIsmRebarCage> GetRebarCages() => RebarCages;
+		public IIsmLoadCase AddLoadCase(string id)
+		{
+			IsmLoadCase loadCase = new IsmLoadCase { Id = id };
+			LoadCases.Add(loadCase);
+			return loadCase;
+		}
 
 		public void Add(IIsmObject item)
 		{
@@ -167,7 +180,15 @@ namespace Bentley.Structural.Ism.Api_8_0
 	}
 	public class IsmParametricSection : IsmSection, IIsmParametricSection { }
 	public class IsmTableSection : IsmSection, IIsmTableSection { public string TableName { get; set; } }
-	public class IsmLoadCase : IsmObject, IIsmLoadCase { public string Name { get; set; } public IsmLoadCaseType LoadType { get; set; } }
+	public class IsmLoadCase : IsmObject, IIsmLoadCase
+	{
+		public string Name { get; set; }
+		public IsmLoadCause LoadCause { get; set; }
+		public bool IncludesSelfWeightLoads { get; set; }
+		public IList<IIsmLoad> Loads { get; } = new List<IIsmLoad>();
+	}
+	public class IsmPointLoad : IsmObject, IIsmPointLoad { public IIsmNode Node { get; set; } public IIsmPoint3D Force { get; set; } public IIsmPoint3D Moment { get; set; } }
+	public class IsmLinearLoad : IsmObject, IIsmLinearLoad { public IIsmCurveMember Member { get; set; } public IIsmPoint3D Force { get; set; } }
 	public class IsmPoint3D : IIsmPoint3D
 	{
 		public IsmPoint3D(double x, double y, double z) { X = x; Y = y; Z = z; }

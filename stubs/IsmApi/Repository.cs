@@ -9,7 +9,7 @@
 //   "concretes": [{"id","name","specifiedElasticModulus","poissonsRatio","thermalExpansionCoefficient","unitMass"}],
 //   "parametricSections", "tableSections": [{"id","name","shape","depth","width","flangeThickness","webThickness"}]
 //                                          (table sections add "tableName"; a circle's depth is its diameter),
-//   "loadCases": [{"id","name","loadType"}],
+//   "loadCases": [{"id","name","loadCause","includesSelfWeightLoads","loads":[LOAD]}],
 //   "nodes": [{"id","name","location":[x,y,z]}],
 //   "curveMembers": [{"id","shortId","use","loadResistance","placementPoint","section","material","story",
 //                     "firstNode","lastNode","location":CURVE,"orientation":[x,y,z]}],
@@ -23,6 +23,8 @@
 //   single: "layoutPath":CURVE,"members":[member ids]; area: "barSpacing","layoutBoundary":CURVE,"barDirection";
 //   concentrated: "layoutPoint","barDirection","layoutDirection","barSpacing","barLength","barCount"}.
 // A missing "kind" means single.
+// LOAD = {"kind":"point","id","node","force":[x,y,z],"moment":[x,y,z]} (N, N m)
+//      | {"kind":"linear","id","member","force":[x,y,z]} (N/m).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -81,8 +83,6 @@ namespace Bentley.Structural.Ism.Api_8_0
 					model.Add(Keep(Section(o, new IsmParametricSection())));
 				foreach (JObject o in List(root, "tableSections"))
 					model.Add(Keep(Section(o, new IsmTableSection { TableName = (string)o["tableName"] })));
-				foreach (JObject o in List(root, "loadCases"))
-					model.Add(new IsmLoadCase { Id = (string)o["id"], Name = (string)o["name"], LoadType = E<IsmLoadCaseType>(o["loadType"]) ?? default });
 				foreach (JObject o in List(root, "nodes"))
 					Keep(new IsmNode { Id = (string)o["id"], Name = (string)o["name"], Location = P(o["location"], 1) });
 				foreach (JObject o in List(root, "rebarMaterials"))
@@ -118,6 +118,23 @@ namespace Bentley.Structural.Ism.Api_8_0
 						member.Openings.Add(new IsmSurfaceMemberOpening { Id = (string)p["id"], Location = C(p["location"]) });
 					foreach (JObject r in List(o, "rebars"))
 						member.Rebars.Add(Rebar(r));
+				}
+				// Load cases come after the members and nodes their loads name.
+				foreach (JObject o in List(root, "loadCases"))
+				{
+					IsmLoadCase loadCase = new IsmLoadCase
+					{
+						Id = (string)o["id"], Name = (string)o["name"], LoadCause = E<IsmLoadCause>(o["loadCause"]) ?? default,
+						IncludesSelfWeightLoads = (bool?)o["includesSelfWeightLoads"] ?? false
+					};
+					foreach (JObject l in List(o, "loads"))
+					{
+						if ((string)l["kind"] == "linear")
+							loadCase.Loads.Add(new IsmLinearLoad { Id = (string)l["id"], Member = Ref<IIsmCurveMember>(l["member"]), Force = P(l["force"], -1, 1) });
+						else
+							loadCase.Loads.Add(new IsmPointLoad { Id = (string)l["id"], Node = Ref<IIsmNode>(l["node"]), Force = P(l["force"], 0, 1), Moment = P(l["moment"], 1, 1) });
+					}
+					model.Add(loadCase);
 				}
 				foreach (JObject o in List(root, "singleRebars"))
 					model.Add(Rebar(o));
@@ -182,7 +199,7 @@ namespace Bentley.Structural.Ism.Api_8_0
 			static T? E<T>(JToken t) where T : struct => IsNull(t) ? (T?)null : (T)Enum.Parse(typeof(T), (string)t, true);
 			/// <summary>A quantity length^l force^f mass^m from SI to API units.</summary>
 			double? Q(JToken t, int l, int f = 0, int m = 0) => IsNull(t) ? (double?)null : u.ToApi((double)t, l, f, m);
-			IsmPoint3D P(JToken t, int l) => IsNull(t) ? null : new IsmPoint3D(u.ToApi((double)t[0], l), u.ToApi((double)t[1], l), u.ToApi((double)t[2], l));
+			IsmPoint3D P(JToken t, int l, int f = 0) => IsNull(t) ? null : new IsmPoint3D(u.ToApi((double)t[0], l, f), u.ToApi((double)t[1], l, f), u.ToApi((double)t[2], l, f));
 			IIsmCurve3D C(JToken t)
 			{
 				if (IsNull(t))
@@ -203,9 +220,10 @@ namespace Bentley.Structural.Ism.Api_8_0
 
 			public JObject Write(IIsmModel model, string description, string application)
 			{
-				// Nodes and rebar materials are written from the members and rebars that use them.
+				// Nodes and rebar materials are written from the members, loads and rebars that use them.
 				List<IIsmRebar> rebars = model.GetSurfaceMembers().SelectMany(s => s.Rebars).Concat(model.GetSingleRebars()).ToList();
-				IEnumerable<IIsmNode> nodes = Distinct(model.GetCurveMembers().SelectMany(m => new[] { m.FirstNode, m.LastNode }));
+				IEnumerable<IIsmNode> nodes = Distinct(model.GetCurveMembers().SelectMany(m => new[] { m.FirstNode, m.LastNode })
+					.Concat(model.GetLoadCases().SelectMany(c => c.Loads).OfType<IIsmPointLoad>().Select(l => l.Node)));
 				IEnumerable<IIsmRebarMaterial> rebarMaterials = Distinct(rebars.Select(r => r.Material));
 				return new JObject
 				{
@@ -225,7 +243,13 @@ namespace Bentley.Structural.Ism.Api_8_0
 					}),
 					["parametricSections"] = Array(model.GetParametricSections(), Section),
 					["tableSections"] = Array(model.GetTableSections(), s => { JObject o = Section(s); o["tableName"] = s.TableName; return o; }),
-					["loadCases"] = Array(model.GetLoadCases(), c => new JObject { ["id"] = c.Id, ["name"] = c.Name, ["loadType"] = c.LoadType.ToString() }),
+					["loadCases"] = Array(model.GetLoadCases(), c => new JObject
+					{
+						["id"] = c.Id, ["name"] = c.Name, ["loadCause"] = c.LoadCause.ToString(), ["includesSelfWeightLoads"] = c.IncludesSelfWeightLoads,
+						["loads"] = Array(c.Loads, l => l is IIsmLinearLoad ll
+							? new JObject { ["kind"] = "linear", ["id"] = l.Id, ["member"] = ll.Member?.Id, ["force"] = P(ll.Force, -1, 1) }
+							: new JObject { ["kind"] = "point", ["id"] = l.Id, ["node"] = ((IIsmPointLoad)l).Node?.Id, ["force"] = P(((IIsmPointLoad)l).Force, 0, 1), ["moment"] = P(((IIsmPointLoad)l).Moment, 1, 1) })
+					}),
 					["nodes"] = Array(nodes, n => new JObject { ["id"] = n.Id, ["name"] = n.Name, ["location"] = P(n.Location, 1) }),
 					["curveMembers"] = Array(model.GetCurveMembers(), m => new JObject
 					{
@@ -298,7 +322,7 @@ namespace Bentley.Structural.Ism.Api_8_0
 			static JArray Array<T>(IEnumerable<T> items, Func<T, JObject> write) => new JArray(items.Select(write));
 			/// <summary>A quantity length^l force^f mass^m from API units to SI.</summary>
 			JToken Q(double? v, int l, int f = 0, int m = 0) => v.HasValue ? new JValue(u.ToSi(v.Value, l, f, m)) : null;
-			JToken P(IIsmPoint3D p, int l) => p == null ? null : new JArray(u.ToSi(p.X, l), u.ToSi(p.Y, l), u.ToSi(p.Z, l));
+			JToken P(IIsmPoint3D p, int l, int f = 0) => p == null ? null : new JArray(u.ToSi(p.X, l, f), u.ToSi(p.Y, l, f), u.ToSi(p.Z, l, f));
 			JToken C(IIsmCurve3D c) => c == null ? null : new JObject
 			{
 				["points"] = new JArray((c is IIsmLineString3D s ? s.Points : new[] { c.StartPoint, c.EndPoint }).Select(p => P(p, 1)))

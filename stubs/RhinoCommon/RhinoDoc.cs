@@ -1,5 +1,9 @@
-// Stand-in for Rhino's document: Rhino is a CAD host that is not available here.
+// Stand-in for Rhino's document: Rhino is a CAD host that is not available here. A saved
+// document holds, for each loaded plug-in that asks to write, its id and the bytes it wrote.
+using System;
+using System.IO;
 using System.Linq;
+using Rhino.FileIO;
 using Rhino.PlugIns;
 
 namespace Rhino
@@ -13,6 +17,45 @@ namespace Rhino
         {
             ActiveDoc = new RhinoDoc();
             return ActiveDoc;
+        }
+
+        const string Magic = "RhinoStandInDocument";
+
+        /// <summary>Saves the document with each plug-in's data.</summary>
+        public bool Write3dmFile(string path, FileWriteOptions options)
+        {
+            using (BinaryWriter writer = new BinaryWriter(File.Create(path)))
+            {
+                writer.Write(Magic);
+                foreach (PlugIn plugIn in PlugIn.Loaded.Where(p => p.CallShouldWrite(options)).ToList())
+                {
+                    MemoryStream chunk = new MemoryStream();
+                    plugIn.CallWrite(this, new BinaryArchiveWriter(chunk), options);
+                    writer.Write(plugIn.Id.ToString());
+                    writer.Write((int)chunk.Length);
+                    writer.Write(chunk.ToArray());
+                }
+            }
+            return true;
+        }
+
+        /// <summary>Opens a saved document as the active one; each loaded plug-in reads the data it wrote.</summary>
+        public static RhinoDoc Open(string path)
+        {
+            RhinoDoc doc = Create(null);
+            FileReadOptions options = new FileReadOptions { OpenMode = true };
+            using (BinaryReader reader = new BinaryReader(File.OpenRead(path)))
+            {
+                if (reader.ReadString() != Magic)
+                    throw new InvalidDataException(path + " is not a document");
+                while (reader.BaseStream.Position < reader.BaseStream.Length)
+                {
+                    Guid id = new Guid(reader.ReadString());
+                    byte[] chunk = reader.ReadBytes(reader.ReadInt32());
+                    PlugIn.Find(id)?.CallRead(doc, new BinaryArchiveReader(new MemoryStream(chunk)), options);
+                }
+            }
+            return doc;
         }
 
         /// <summary>Imports a file through the loaded file-import plug-in that reads its type.</summary>

@@ -17,6 +17,10 @@ namespace ZenviNia
         internal static GGRhinoUtil Instance { get; private set; }
         internal ggPluginAssembly mPlugIn;
         internal bool mEventWatcher = false;
+        /// <summary>
+        /// The current model; null while none is loaded.
+        /// </summary>
+        internal DatabaseIfc mDatabase = null;
         internal GGRhinoUtil(ggPluginAssembly plugIn)
         {
             mPlugIn = plugIn;
@@ -137,10 +141,40 @@ namespace ZenviNia
                 RhinoApp.WriteLine(prompt + ": cancelled");
             return fileName;
         }
+        /// <summary>
+        /// Asks for an IFC file and writes it as an ISM repository: to the file that the prompt
+        /// names when scripted, through the export's own save dialog when interactive.
+        /// </summary>
         internal bool convertFromIFC()
         {
-            RhinoApp.WriteLine("No IFC model loaded");
-            return false;
+            bool interactive = !RhinoApp.InScriptedCommand;
+            string ifcFile = askFileName(false, "IFC file to convert", mIfcFilter, interactive);
+            if (string.IsNullOrEmpty(ifcFile))
+                return false;
+            try
+            {
+                IfcProject project = DatabaseIfc.ReadFile(ifcFile).Project;
+                if (project == null)
+                {
+                    RhinoApp.WriteLine(ifcFile + " holds no IFC project");
+                    return false;
+                }
+                string ismFile = interactive ? "" : askFileName(true, ggPluginAssembly.mStrModelType + " repository to write", ggPluginAssembly.dlgFileDesc, false);
+                if (!interactive && string.IsNullOrEmpty(ismFile))
+                    return false;
+                if (!project.ExportToIsmRepository(ismFile))
+                {
+                    RhinoApp.WriteLine("Nothing written from " + ifcFile);
+                    return false;
+                }
+                RhinoApp.WriteLine("Wrote " + (interactive ? "the " + ggPluginAssembly.mStrModelType + " repository" : ismFile));
+                return true;
+            }
+            catch (Exception e)
+            {
+                RhinoApp.WriteLine("Cannot convert " + ifcFile + ": " + e.Message);
+                return false;
+            }
         }
         internal void disableEventWatcher()
         {
@@ -157,15 +191,18 @@ namespace ZenviNia
             return ggPluginAssembly.mExt;
         }
         /// <summary>
-        /// The current model as text for the document; empty while there is none.
+        /// The current model as STEP text for the document; empty while there is none.
         /// </summary>
         internal string writeDoc()
         {
-            return "";
+            return mDatabase == null ? "" : mDatabase.ToSTEP(ggPluginAssembly.mName);
         }
+        /// <summary>
+        /// The model stored in the document, as STEP text, becomes the current model.
+        /// </summary>
         internal void ReadDocument(string model)
         {
-            RhinoApp.WriteLine("No model read from the document");
+            mDatabase = DatabaseIfc.ParseString(model);
         }
         /// <summary>
         /// The object other plug-ins and scripts reach: this helper.

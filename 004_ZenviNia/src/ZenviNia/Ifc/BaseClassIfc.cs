@@ -111,6 +111,73 @@ namespace ZenviNia.Ifc
 			return sb.ToString();
 		}
 		public void WriteFile(string fileName) { File.WriteAllText(fileName, ToSTEP(fileName)); }
+
+		/// <summary>Reads a model from STEP text: every instance is made first, then given its attributes, so links may point forward.</summary>
+		public static DatabaseIfc ParseString(string step)
+		{
+			DatabaseIfc db = new DatabaseIfc();
+			int schema = step.IndexOf("FILE_SCHEMA");
+			if (schema >= 0)
+			{
+				string name = step.Substring(schema, step.IndexOf(';', schema) - schema).ToUpperInvariant();
+				db.mRelease = name.Contains("IFC2X3") ? ReleaseVersion.IFC2x3 : name.Contains("IFC4X3") ? ReleaseVersion.IFC4X3 : ReleaseVersion.IFC4;
+			}
+			int data = step.IndexOf("DATA;");
+			if (data < 0)
+				throw new InvalidDataException("No DATA section: not a STEP file");
+			Dictionary<string, Type> types = typeof(BaseClassIfc).Assembly.GetTypes().Where(x => typeof(BaseClassIfc).IsAssignableFrom(x) && !x.IsAbstract && !x.IsGenericType)
+				.ToDictionary(x => x.Name.ToUpperInvariant());
+			ConcurrentDictionary<int, BaseClassIfc> dictionary = new ConcurrentDictionary<int, BaseClassIfc>();
+			dictionary[0] = null;
+			List<Tuple<BaseClassIfc, string>> attributes = new List<Tuple<BaseClassIfc, string>>();
+			foreach (string record in records(step, data + 5))
+			{
+				int eq = record.IndexOf('='), open = record.IndexOf('(');
+				if (!record.StartsWith("#") || eq < 0 || open < eq)
+					continue;
+				int id = int.Parse(record.Substring(1, eq - 1).Trim(), ParserSTEP.NumberFormat);
+				string className = record.Substring(eq + 1, open - eq - 1).Trim().ToUpperInvariant();
+				Type type;
+				if (!types.TryGetValue(className, out type) && !types.TryGetValue("IFC" + className, out type))
+					continue;
+				BaseClassIfc obj = (BaseClassIfc)Activator.CreateInstance(type, true);
+				while (db.mEntities.Count <= id)
+					db.mEntities.Add(null);
+				db[id] = obj;
+				dictionary[id] = obj;
+				attributes.Add(new Tuple<BaseClassIfc, string>(obj, record.Substring(open + 1, record.LastIndexOf(')') - open - 1)));
+			}
+			foreach (Tuple<BaseClassIfc, string> a in attributes)
+			{
+				int pos = 0;
+				a.Item1.parseSTEP(a.Item2, ref pos, db.mRelease, a.Item2.Length, dictionary);
+			}
+			db.Factory.mGeometricContext = db.OfType<IfcGeometricRepresentationContext>().FirstOrDefault(x => !(x is IfcGeometricRepresentationSubContext));
+			return db;
+		}
+		public static DatabaseIfc ReadFile(string fileName) { return ParseString(File.ReadAllText(fileName)); }
+		/// <summary>The instance records of the DATA section: the text up to each semicolon outside a string.</summary>
+		static IEnumerable<string> records(string step, int pos)
+		{
+			StringBuilder sb = new StringBuilder();
+			bool quoted = false;
+			for (; pos < step.Length; pos++)
+			{
+				char c = step[pos];
+				if (c == '\'' )
+					quoted = !quoted;
+				if (c == ';' && !quoted)
+				{
+					string record = sb.ToString().Trim();
+					if (record == "ENDSEC")
+						yield break;
+					yield return record;
+					sb.Clear();
+				}
+				else if (quoted || (c != '\r' && c != '\n'))
+					sb.Append(c);
+			}
+		}
 	}
 }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 using ZenviNia.STEP;
 using Rhino.Geometry;
@@ -180,6 +181,12 @@ namespace ZenviNia.Ifc
 				IList<IIsmLoadCase> ismLoadCases = ism.GetLoadCases();
 				foreach(IIsmLoadCase ismLoadCase in ismLoadCases)
 				{
+					// The action source is the one that exports back to the same load cause.
+					IsmLoadCause cause = ismLoadCase.LoadCause;
+					IfcStructuralLoadCase loadCase = new IfcStructuralLoadCase(analysisModel, ismLoadCase.Name);
+					loadCase.ActionSource = cause == IsmLoadCause.ismLUOther ? IfcActionSourceTypeEnum.NOTDEFINED : ((IfcActionSourceTypeEnum[])Enum.GetValues(typeof(IfcActionSourceTypeEnum))).First(x => IfcStructuralLoadGroup.ToIsmLoadCause(x) == cause);
+					if (ismLoadCase.IncludesSelfWeightLoads)
+						loadCase.SelfWeightVector = new Vector3d(0, 0, -1);
 				}
 				#endregion
 			}

@@ -13,7 +13,7 @@ namespace ZenviNia.Ifc
 		protected IfcMaterialDefinition(DatabaseIfc db) : base(db) { }
 	}
 	[Serializable]
-	public class IfcMaterial : IfcMaterialDefinition
+	public partial class IfcMaterial : IfcMaterialDefinition
 	{
 		internal string mName = "", mDescription = "", mCategory = "";
 		public string Name { get { return mName; } set { mName = value; } }

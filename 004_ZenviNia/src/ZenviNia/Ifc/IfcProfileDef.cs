@@ -9,7 +9,7 @@ namespace ZenviNia.Ifc
 {
 	/// <summary>A cross section. Depth is its overall size along the profile's Y, Width along its X.</summary>
 	[Serializable]
-	public abstract class IfcProfileDef : BaseClassIfc
+	public abstract partial class IfcProfileDef : BaseClassIfc
 	{
 		internal IfcProfileTypeEnum mProfileType = IfcProfileTypeEnum.AREA;
 		internal string mProfileName = "";

@@ -45,66 +45,6 @@ namespace ZenviNia.Ifc
 			// duplicated.
 			return db.Factory.Duplicate(this, options);
 		}
-		internal bool ExportToIsmRepository(string fileName)
-		{
-			// Keep the tolerance as it was on entry. The context loop below replaces
-			// Database.Tolerance with the first geometric context's precision, but the export
-			// calls still receive this original value.
-			double defaultTolerance = Database.Tolerance;
-			Bentley.Structural.Ism.Api_8_0.IIsmApi ism = Bentley.Structural.Ism.Api_8_0.IsmEntryPoint.GetIsmApi();
-			const string progName = "dalvoTra";
-			ism.SetApplicationName(progName);
-			ism.SetApiUnits(Bentley.Structural.Ism.Api_8_0.IsmLengthUnit.Millimeter, Bentley.Structural.Ism.Api_8_0.IsmForceUnit.Newton, Bentley.Structural.Ism.Api_8_0.IsmMassUnit.Kilogram, Bentley.Structural.Ism.Api_8_0.IsmAngleUnit.Degree, Bentley.Structural.Ism.Api_8_0.IsmTemperatureUnit.Kelvin);
-			ism.SetUserUnits(Bentley.Structural.Ism.Api_8_0.IsmUserUnits.IsmUnitsDecimalMillimeterToModel);
-			Bentley.Structural.Ism.Api_8_0.IIsmModel mdl = ism.CreateModel();
-
-			foreach (IfcMaterial m in Database.OfType<IfcMaterial>())
-				m.fwq(ism, mdl);
-
-			foreach (IfcTypeProduct itp in DeclaredTypes().OfType<IfcTypeProduct>())
-				itp.iqh(mdl, ism, defaultTolerance);
-
-			if (mRepresentationContexts.Count > 0)
-			{
-				// Only the first geometric context counts. If there is none, Database.Tolerance
-				// keeps its previous value.
-				foreach (IfcGeometricRepresentationContext context in mRepresentationContexts.OfType<IfcGeometricRepresentationContext>())
-				{
-					if (context != null)
-					{
-						Database.Tolerance = context.mPrecision;
-						break;
-					}
-				}
-			}
-			double millimetreToModel = Database.ScaleSI;
-			// Example: a factor of 0.001 maps a coordinate of 2500 to 2.5, scaling about the
-			// origin.
-			Rhino.Geometry.Transform transformMtoModel = Rhino.Geometry.Transform.Scale(Rhino.Geometry.Point3d.Origin, millimetreToModel);
-			List<IfcObjectDefinition> included = mIsDecomposedBy.SelectMany(x => x.RelatedObjects).ToList();
-			// With nothing aggregated, this returns before any dialog or file deletion, and the
-			// model built so far is dropped.
-			if (included.Count == 0)
-				return false;
-			foreach (IfcObjectDefinition ps in included)
-				ps.gbw(ism, mdl, transformMtoModel, defaultTolerance);
-			// An empty file name opens a save dialog, which needs a thread able to show Windows
-			// Forms dialogs. Cancelling returns false without touching the disk.
-			if (string.IsNullOrEmpty(fileName))
-			{
-				System.Windows.Forms.SaveFileDialog saveFileDialog = new System.Windows.Forms.SaveFileDialog();
-				saveFileDialog.Filter = "Extracted Structural Model (*.ism)|*.ism";
-				if (saveFileDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
-					return false;
-				fileName = saveFileDialog.FileName;
-			}
-			// The old file is deleted before the repository is written, so if CreateRepository
-			// then fails, no file remains at that path.
-			if (System.IO.File.Exists(fileName))
-				System.IO.File.Delete(fileName);
-			ism.CreateRepository(fileName, mdl, EmbeddedResourceLoader.GetResourceString(33391));
-			return true;
-		}
 		internal static Rhino.Geometry.Transform ApplyAnalysisMappings(DatabaseIfc project, ZenviNia.Structure.StructureAnalysisModel model, IfcStructuralAnalysisModel.ConvertFromIfcOptions options)
 		{
 			// The mapping files are loaded before any material name is translated through them.

@@ -106,6 +106,62 @@ namespace ZenviNia.Ifc
             mCoefficient = ParserSTEP.StripDouble(str, ref pos, len);
             mPurpose = ParserSTEP.Decode(ParserSTEP.StripString(str, ref pos, len));
         }
+        /// <summary>
+        /// Only LOAD_CASE groups create an ISM load case, keyed by GlobalId. The returned list is
+        /// not filled here.
+        /// </summary>
+        internal List<Bentley.Structural.Ism.Api_8_0.IIsmObject> ExportToIsmObjects(Bentley.Structural.Ism.Api_8_0.IIsmApi ism, Bentley.Structural.Ism.Api_8_0.IIsmModel model, Rhino.Geometry.Transform t)
+        {
+            List<Bentley.Structural.Ism.Api_8_0.IIsmObject> ret = new List<Bentley.Structural.Ism.Api_8_0.IIsmObject>();
+
+            Bentley.Structural.Ism.Api_8_0.IIsmLoadCase smCase = mPredefinedType == IfcLoadGroupTypeEnum.LOAD_CASE ? model.AddLoadCase(GlobalId) : null;
+            if (smCase != null)
+            {
+                smCase.Name = Name;
+                smCase.LoadCause = ToIsmLoadCause(mActionSource);
+                IfcStructuralLoadCase classicIFC = this as IfcStructuralLoadCase;
+                if(classicIFC != null)
+                {
+                    Rhino.Geometry.Vector3d selfweight = classicIFC.SelfWeightVector;
+                    // Only the flag is transferred, not the coefficient values. A vector no longer
+                    // than the tolerance counts as no self-weight.
+                    if (selfweight.Length > Database.Tolerance)
+                        smCase.IncludesSelfWeightLoads = true;
+                }
+                // Gathers actions from every grouping relationship; members that are not
+                // structural actions are skipped.
+                foreach (IfcStructuralAction s in mIsGroupedBy.SelectMany(x => x.RelatedObjects).OfType<IfcStructuralAction>())
+                    s.exportAction(smCase);
+            }
+            return ret;
+        }
+        /// <summary>
+        /// Sources with no case below map to ismLUOther.
+        /// </summary>
+        internal static Bentley.Structural.Ism.Api_8_0.IsmLoadCause ToIsmLoadCause(IfcActionSourceTypeEnum aa)
+        {
+            switch (aa)
+            {
+                default:
+                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLUOther;
+                case IfcActionSourceTypeEnum.DEAD_G:
+                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLUPermanent;
+                case IfcActionSourceTypeEnum.LIVE_Q:
+                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLULive;
+                case IfcActionSourceTypeEnum.SNOW_S:
+                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLUSnow;
+                case IfcActionSourceTypeEnum.WIND_W:
+                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLUWind;
+                case IfcActionSourceTypeEnum.PRESTRESSING_P:
+                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLUPrestress;
+                case IfcActionSourceTypeEnum.SETTLEMENT_U:
+                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLUSupportSettlement;
+                case IfcActionSourceTypeEnum.TEMPERATURE_T:
+                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLUTemperatureRise;
+                case IfcActionSourceTypeEnum.EARTHQUAKE_E:
+                    return Bentley.Structural.Ism.Api_8_0.IsmLoadCause.ismLUEarthquake;
+            }
+        }
 
     }
 }
