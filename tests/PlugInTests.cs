@@ -90,7 +90,7 @@ namespace ZenviNia.Tests
         {
             TestHost.Start();
             string output = TestHost.Output(() => RhinoDoc.ActiveDoc.Import("model.ism.dgn"));
-            Assert.Contains("No ISM model loaded", output);
+            Assert.Contains("Cannot read model.ism.dgn", output);
             output = TestHost.Output(() => RhinoDoc.ActiveDoc.Import("model.txt"));
             Assert.Contains("No plug-in reads model.txt", output);
         }

@@ -3,6 +3,8 @@
 //   NAME                       run the command NAME (interactive); -NAME runs it scripted
 //   --import FILE              open FILE through the file-import plug-in
 //   --save FILE, --open FILE   save the document, open a saved one
+//   --clipboard TEXT           copy TEXT to the clipboard
+//   --select-all               select every object of the document
 //   --plugin-object            ask the plug-in for the object that other plug-ins reach
 //   --gh COMPONENT [IN=VALUE]  load the Grasshopper add-on and solve COMPONENT with its inputs
 //   --headless                 (first) run as a Rhino with no user to see a dialog
@@ -52,6 +54,13 @@ static class Program
                 ok &= doc.Write3dmFile(args[++i], new Rhino.FileIO.FileWriteOptions());
             else if (args[i] == "--open")
                 doc = RhinoDoc.Open(args[++i]);
+            else if (args[i] == "--clipboard")
+                System.Windows.Forms.Clipboard.SetText(args[++i]);
+            else if (args[i] == "--select-all")
+            {
+                foreach (Rhino.DocObjects.RhinoObject o in doc.Objects)
+                    doc.Objects.Select(o.Id);
+            }
             else if (args[i] == "--plugin-object")
             {
                 object o = RhinoApp.GetPlugInObject(new Guid("0409033F-DA62-4A64-9EEC-B6ED8F6F5B9A"));

@@ -5,6 +5,17 @@ namespace Rhino.Geometry
 {
     public class Mesh
     {
+        readonly Dictionary<string, string> mUserStrings = new Dictionary<string, string>();
+        public bool SetUserString(string key, string value)
+        {
+            mUserStrings[key] = value;
+            return true;
+        }
+        public string GetUserString(string key)
+        {
+            string value;
+            return mUserStrings.TryGetValue(key, out value) ? value : null;
+        }
         public MeshVertexList Vertices { get; } = new MeshVertexList();
         public MeshFaceList Faces { get; } = new MeshFaceList();
         /// <summary>Adds other's vertices and faces, renumbering its faces after this mesh's vertices.</summary>

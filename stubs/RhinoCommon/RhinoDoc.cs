@@ -11,6 +11,13 @@ namespace Rhino
     public class RhinoDoc
     {
         public static RhinoDoc ActiveDoc { get; private set; }
+        public Rhino.DocObjects.Tables.ObjectTable Objects { get; }
+        public Rhino.DocObjects.Tables.ViewTable Views { get; } = new Rhino.DocObjects.Tables.ViewTable();
+        public double ModelAngleToleranceRadians { get; set; } = Math.PI / 180;
+        /// <summary>Raised before an object leaves a document.</summary>
+        public static event EventHandler<Rhino.DocObjects.RhinoObjectEventArgs> DeleteRhinoObject;
+        internal static void OnDeleteRhinoObject(RhinoDoc doc, Rhino.DocObjects.RhinoObject obj) { DeleteRhinoObject?.Invoke(doc, new Rhino.DocObjects.RhinoObjectEventArgs(obj)); }
+        RhinoDoc() { Objects = new Rhino.DocObjects.Tables.ObjectTable(this); }
 
         /// <summary>Makes a new empty document, which becomes the active one.</summary>
         public static RhinoDoc Create(string modelTemplateFileName)

@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Rhino;
+using Rhino.DocObjects;
 using Rhino.Commands;
 using Rhino.PlugIns;
 using Licensing;
 using ZenviNia.Forms;
 using ZenviNia.Ifc;
+using ZenviNia.STEP;
 
 namespace ZenviNia
 {
@@ -78,20 +82,107 @@ namespace ZenviNia
             settings.save();
             RhinoApp.WriteLine("Settings saved to " + settings.mPath);
         }
+        /// <summary>
+        /// Reads an ISM repository as the current model and draws its products into the document:
+        /// the named file, else the path on the clipboard, else one asked for. Change tracking is
+        /// paused while drawing.
+        /// </summary>
         internal bool openModel(RhinoDoc doc, string filename, bool clipboard, bool interactive)
         {
-            RhinoApp.WriteLine("No " + ggPluginAssembly.mStrModelType + " model loaded");
-            return false;
+            string path = filename;
+            if (string.IsNullOrEmpty(path))
+            {
+                if (clipboard)
+                    path = System.Windows.Forms.Clipboard.GetText().Trim().Trim('"');
+                else
+                    path = askFileName(false, ggPluginAssembly.mStrModelType + " repository to import", ggPluginAssembly.dlgFileDesc, interactive);
+            }
+            if (string.IsNullOrEmpty(path))
+            {
+                RhinoApp.WriteLine("No " + ggPluginAssembly.mStrModelType + " repository given");
+                return false;
+            }
+            IfcProject project;
+            try
+            {
+                project = IfcProject.LoadFromIsmRepository(path);
+            }
+            catch (Exception e)
+            {
+                RhinoApp.WriteLine("Cannot read " + path + ": " + e.Message);
+                return false;
+            }
+            mDatabase = project.Database;
+            bool watching = mEventWatcher;
+            docChanges(false);
+            List<Rhino.Geometry.Mesh> meshes = project.MeshProducts(Rhino.Geometry.Transform.Scale(Rhino.Geometry.Point3d.Origin, mDatabase.ScaleSI), Rhino.Geometry.MeshingParameters.Default);
+            foreach (Rhino.Geometry.Mesh mesh in meshes)
+            {
+                ObjectAttributes attributes = new ObjectAttributes();
+                attributes.SetUserString(IfcSpatialElement.mGlobalIdKey, mesh.GetUserString(IfcSpatialElement.mGlobalIdKey));
+                doc.Objects.AddMesh(mesh, attributes);
+            }
+            docChanges(watching);
+            doc.Views.Redraw();
+            RhinoApp.WriteLine("Read " + path + ": " + meshes.Count + " objects drawn");
+            return true;
         }
+        /// <summary>
+        /// Writes the current model's structural point connections, one line each: name, x, y, z.
+        /// </summary>
         internal int extractNodes(RhinoDoc doc)
         {
-            RhinoApp.WriteLine("No model loaded");
-            return (int)Result.Failure;
+            if (mDatabase == null)
+            {
+                RhinoApp.WriteLine("No model loaded");
+                return (int)Result.Failure;
+            }
+            string fileName = askFileName(true, "Text file for the nodes", "Text (*.txt)|*.txt", !RhinoApp.InScriptedCommand);
+            if (string.IsNullOrEmpty(fileName))
+                return (int)Result.Cancel;
+            List<string> lines = new List<string>();
+            foreach (IfcStructuralPointConnection point in mDatabase.OfType<IfcStructuralPointConnection>())
+                lines.Add(string.Join(",", point.Name, ParserSTEP.DoubleToString(point.Location.X), ParserSTEP.DoubleToString(point.Location.Y), ParserSTEP.DoubleToString(point.Location.Z)));
+            System.IO.File.WriteAllLines(fileName, lines);
+            RhinoApp.WriteLine(lines.Count + " nodes written to " + fileName);
+            return (int)Result.Success;
         }
+        /// <summary>
+        /// Counts the selected objects by the IFC class of the product each stands for.
+        /// </summary>
         internal int getSummary()
         {
-            RhinoApp.WriteLine("Nothing selected");
-            return (int)Result.Nothing;
+            List<RhinoObject> selected = RhinoDoc.ActiveDoc.Objects.GetSelectedObjects(false, false).ToList();
+            if (selected.Count == 0)
+            {
+                RhinoApp.WriteLine("Nothing selected");
+                return (int)Result.Nothing;
+            }
+            int others = 0;
+            SortedDictionary<string, int> counts = new SortedDictionary<string, int>();
+            foreach (RhinoObject obj in selected)
+            {
+                IfcRoot product = findProduct(obj);
+                if (product == null)
+                    others++;
+                else
+                    counts[product.GetType().Name] = (counts.ContainsKey(product.GetType().Name) ? counts[product.GetType().Name] : 0) + 1;
+            }
+            foreach (KeyValuePair<string, int> pair in counts)
+                RhinoApp.WriteLine(pair.Key + ": " + pair.Value);
+            if (others > 0)
+                RhinoApp.WriteLine("Other objects: " + others);
+            return (int)Result.Success;
+        }
+        /// <summary>
+        /// The product of the current model that a drawn object stands for, or null.
+        /// </summary>
+        internal IfcRoot findProduct(RhinoObject obj)
+        {
+            string globalId = obj.Attributes.GetUserString(IfcSpatialElement.mGlobalIdKey);
+            if (mDatabase == null || string.IsNullOrEmpty(globalId))
+                return null;
+            return mDatabase.OfType<IfcRoot>().FirstOrDefault(x => x.GlobalId == globalId);
         }
         /// <summary>
         /// Asks for an ISM repository and for the IFC file to write, and converts the one into the
@@ -181,9 +272,21 @@ namespace ZenviNia
             docChanges(false);
             RhinoApp.WriteLine(ggPluginAssembly.mName + " event watcher disabled");
         }
+        /// <summary>
+        /// While enabled, deleting a drawn object removes its product from the current model.
+        /// </summary>
         internal void docChanges(bool enable)
         {
+            RhinoDoc.DeleteRhinoObject -= onDeleteObject;
+            if (enable)
+                RhinoDoc.DeleteRhinoObject += onDeleteObject;
             mEventWatcher = enable;
+        }
+        private void onDeleteObject(object sender, RhinoObjectEventArgs e)
+        {
+            IfcRoot product = findProduct(e.TheObject);
+            if (product != null)
+                product.Dispose(true);
         }
         internal string AddFileType(ref string description)
         {

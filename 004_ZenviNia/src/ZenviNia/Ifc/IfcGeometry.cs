@@ -286,7 +286,7 @@ namespace ZenviNia.Ifc
 		}
 	}
 	[Serializable]
-	public class IfcExtrudedAreaSolid : IfcSweptAreaSolid
+	public partial class IfcExtrudedAreaSolid : IfcSweptAreaSolid
 	{
 		internal IfcDirection mExtrudedDirection = null;
 		internal double mDepth = 0;

@@ -30,6 +30,23 @@ namespace ZenviNia.Ifc
 			else
 				AddAggregated(host);
 		}
+		/// <summary>Also leaves the relationships it is in; one left with nothing related goes too.</summary>
+		protected override bool DisposeWorker(bool children)
+		{
+			if (mContainedInStructure != null && mContainedInStructure.mRelatedElements.Remove(this) && mContainedInStructure.mRelatedElements.Count == 0)
+				mContainedInStructure.Dispose(false);
+			if (mDecomposes != null && mDecomposes.mRelatedObjects.Remove(this) && mDecomposes.mRelatedObjects.Count == 0)
+				mDecomposes.Dispose(false);
+			if (mIsTypedBy != null && mIsTypedBy.mRelatedObjects.Remove(this) && mIsTypedBy.mRelatedObjects.Count == 0)
+				mIsTypedBy.Dispose(false);
+			foreach (IfcRelAssignsToProduct rel in mReferencedBy)
+			{
+				foreach (IfcObjectDefinition o in rel.RelatedObjects)
+					o.mHasAssignments.Remove(rel);
+				rel.Dispose(false);
+			}
+			return base.DisposeWorker(children);
+		}
 		/// <summary>Maps the product's local coordinates to world coordinates.</summary>
 		public Transform PlacementTransform() { return mObjectPlacement == null ? Transform.Identity : mObjectPlacement.Transform(); }
 		/// <summary>A placement under the host's placement whose frame in world coordinates is plane.</summary>

@@ -215,5 +215,19 @@ namespace ZenviNia.Ifc
 			IfcSite site = (IfcSite)bc;
 			return site.hwb(name);
 		}
+		internal List<Rhino.Geometry.Mesh> MeshProducts(Rhino.Geometry.Transform xform, Rhino.Geometry.MeshingParameters mp)
+		{
+			List<Rhino.Geometry.Mesh> meshes = new List<Rhino.Geometry.Mesh>();
+			// An empty decomposition, or a first object that is neither a site nor a building,
+			// gives an empty list.
+			if (mIsDecomposedBy.Count == 0)
+				return meshes;
+			IfcObjectDefinition p = mIsDecomposedBy.First().mRelatedObjects.First();
+			if (p is IfcSite site)
+				return site.gsx(xform, mp);
+			if (p is IfcBuilding b)
+				return b.gsx(xform, mp);
+			return meshes;
+		}
 	}
 }
