@@ -105,12 +105,16 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
-        public void WithoutKarambaCheckSaysItCannotLocateOne()
+        public void CheckFindsTheLoadedKarambaOrSaysItCannotLocateOne()
         {
             SetDetected(false, KarambaVersion.None);
             string log = "";
+            Assert.NotNull(typeof(Karamba.Models.Model).Assembly);
+            Assert.Equal(KarambaReference.Latest, ggKarambaDetect.CheckKaramba(ref log));
+            SetDetected(true, KarambaVersion.None);
             Assert.Equal(KarambaReference.None, ggKarambaDetect.CheckKaramba(ref log));
             Assert.StartsWith("v25.8.14.8 Can't locate Karamba Installation", log);
+            SetDetected(false, KarambaVersion.None);
         }
 
         [Theory]
@@ -132,6 +136,7 @@ namespace ZenviNia.Tests
             string got = "";
             Assert.Equal(expected, ggKarambaDetect.CheckKaramba(ref got));
             Assert.StartsWith(log, got);
+            SetDetected(false, KarambaVersion.None);
         }
     }
 }

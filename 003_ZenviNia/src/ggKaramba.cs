@@ -755,7 +755,8 @@ namespace ZenviNia
                 Dictionary<Guid, string> shells = new Dictionary<Guid, string>();
                 // Profiles are built per cross-section guid, and names are made up from dimensions
                 // when a section has none. Shell sections record only their name, springs become a
-                // property set, and other types get no profile.
+                // property set, and other types get no profile. Karamba's section dimensions are
+                // centimetres; the profiles are written in metres.
                 foreach (CroSec cs in karambaModel.crosecs)
                 {
                     IfcProfileDef profile = null;
@@ -775,7 +776,7 @@ namespace ZenviNia
                                 if (Math.Abs(trap.lf_width - trap.uf_width) < tol)
                                 {
                                     string name = !string.IsNullOrEmpty(csName) ? csName : trap._height.ToString() + "x" + trap.uf_width.ToString();
-                                    profile = new IfcRectangleProfileDef(ifc, name, trap.lf_width, trap._height);
+                                    profile = new IfcRectangleProfileDef(ifc, name, trap.lf_width / 100, trap._height / 100);
                                 }
                                 else
                                 {
@@ -786,20 +787,20 @@ namespace ZenviNia
                                     if ((int)ifc.Release <= (int)ReleaseVersion.IFC2x3)
                                         profile = new IfcProfileDef(ifc, profName);
                                     else
-                                        profile = new IfcTrapeziumProfileDef(ifc, profName, trap.lf_width, trap.uf_width, trap._height, 0);
+                                        profile = new IfcTrapeziumProfileDef(ifc, profName, trap.lf_width / 100, trap.uf_width / 100, trap._height / 100, 0);
                                 }
                             }
                             else
                             {
                                 string name = !string.IsNullOrEmpty(csName) ? csName : "RHS" + box._height.ToString() + "x" + box.uf_width.ToString() + "x" + box.uf_thick.ToString();
-                                profile = new IfcRectangleHollowProfileDef(ifc, name, box.uf_width, box._height, box.uf_thick);
+                                profile = new IfcRectangleHollowProfileDef(ifc, name, box.uf_width / 100, box._height / 100, box.uf_thick / 100);
                             }
                         }
                         else
                         {
                             CroSec_I ibeam = cs as CroSec_I;
                             string name = !string.IsNullOrEmpty(csName) ? csName : "I" + ibeam._height.ToString() + "x" + ibeam.uf_width.ToString() + "x" + ibeam.w_thick.ToString() + "x" + ibeam.uf_thick.ToString();
-                            profile = new IfcIShapeProfileDef(ifc, name, ibeam.uf_width, ibeam._height, ibeam.w_thick, ibeam.uf_thick) { FilletRadius = ibeam.fillet_r };
+                            profile = new IfcIShapeProfileDef(ifc, name, ibeam.uf_width / 100, ibeam._height / 100, ibeam.w_thick / 100, ibeam.uf_thick / 100) { FilletRadius = ibeam.fillet_r / 100 };
                         }
                     }
                     else
@@ -811,7 +812,7 @@ namespace ZenviNia
                             double wt = circ.getThickness();
                             // A wall thickness above tolerance gives a hollow circle; the profile
                             // stores radius, which is half the height.
-                            profile = wt > ifc.Tolerance ? (IfcProfileDef)new IfcCircleHollowProfileDef(ifc, string.IsNullOrEmpty(csName) ? "CHS" + h.ToString() + "x" + wt.ToString() : csName, h / 2, wt) : new IfcCircleProfileDef(ifc, string.IsNullOrEmpty(csName) ? "CIRC" + h.ToString() : csName, h / 2);
+                            profile = wt > ifc.Tolerance ? (IfcProfileDef)new IfcCircleHollowProfileDef(ifc, string.IsNullOrEmpty(csName) ? "CHS" + h.ToString() + "x" + wt.ToString() : csName, h / 200, wt / 100) : new IfcCircleProfileDef(ifc, string.IsNullOrEmpty(csName) ? "CIRC" + h.ToString() : csName, h / 200);
                         }
                         else
                         {

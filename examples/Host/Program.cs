@@ -7,9 +7,13 @@
 //   --select-all               select every object of the document
 //   --plugin-object            ask the plug-in for the object that other plug-ins reach
 //   --gh COMPONENT [IN=VALUE]  load the Grasshopper add-on and solve COMPONENT with its inputs
+//                              (IN=@model gives the model that --assemble made)
+//   --assemble                 assemble a Karamba model from the last component's outputs
+//                              (points, elements, supports, loads, sections, materials, joints)
 //   --headless                 (first) run as a Rhino with no user to see a dialog
 // Prompts, and the EULA dialog on the first load, are answered from standard input.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Eto.Forms;
@@ -56,6 +60,11 @@ static class Program
                 doc = RhinoDoc.Open(args[++i]);
             else if (args[i] == "--clipboard")
                 System.Windows.Forms.Clipboard.SetText(args[++i]);
+            else if (args[i] == "--assemble")
+            {
+                mModel = Assemble(mLast);
+                Console.WriteLine("Assembled " + mModel);
+            }
             else if (args[i] == "--select-all")
             {
                 foreach (Rhino.DocObjects.RhinoObject o in doc.Objects)
@@ -101,6 +110,17 @@ static class Program
     }
 
     static GH_AssemblyInfo mAddOn = null;
+    static GH_Component mLast = null;
+    static object mModel = null;
+
+    static List<T> Values<T>(GH_Component c, int output) { return c.Params.Output[output].VolatileData.OfType<Grasshopper.Kernel.Types.GH_Goo<T>>().Select(x => x.Value).ToList(); }
+
+    /// <summary>A Karamba model from the outputs of a component that gives a model's parts, as Karamba's assemble component would.</summary>
+    static object Assemble(GH_Component c)
+    {
+        return Karamba.Models.Model.Assemble(c.Params.Output[0].VolatileData.OfType<Rhino.Geometry.Point3d>().ToList(), Values<Karamba.Elements.BuilderElement>(c, 1), Values<Karamba.Supports.Support>(c, 2),
+            Values<Karamba.Loads.Load>(c, 3), Values<Karamba.CrossSections.CroSec>(c, 4), Values<Karamba.Materials.FemMaterial>(c, 5), Values<Karamba.Joints.Joint>(c, 6), 0.001);
+    }
 
     /// <summary>Loads the add-on once, solves the component with NAME=VALUE inputs and prints its outputs and messages.</summary>
     static bool Solve(string name, string[] inputs, string dir)
@@ -126,9 +146,11 @@ static class Program
             int eq = input.IndexOf('=');
             string key = input.Substring(0, eq);
             IGH_Param p = component.Params.Input.First(x => x.Name == key || x.NickName == key);
-            p.AddVolatileData(input.Substring(eq + 1));
+            string value = input.Substring(eq + 1);
+            p.AddVolatileData(value == "@model" ? mModel : value);
         }
         component.ComputeData();
+        mLast = component;
         foreach (IGH_Param p in component.Params.Output)
             Console.WriteLine(p.Name + ": " + string.Join("; ", p.VolatileData));
         foreach (GH_RuntimeMessageLevel level in new[] { GH_RuntimeMessageLevel.Warning, GH_RuntimeMessageLevel.Error })

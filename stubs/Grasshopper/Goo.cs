@@ -45,3 +45,9 @@ namespace Grasshopper.Kernel.Types
         public virtual bool Write(GH_IO.Serialization.GH_IWriter writer) { return true; }
     }
 }
+
+namespace Grasshopper.Kernel.Data
+{
+    /// <summary>The path of a branch in a data tree; no caller walks a tree yet.</summary>
+    public struct GH_Path { }
+}

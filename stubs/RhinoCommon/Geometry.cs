@@ -42,6 +42,12 @@ namespace Rhino.Geometry
         public static Vector3d Zero => new Vector3d(0, 0, 0);
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
         public bool IsValid => !double.IsNaN(X) && !double.IsNaN(Y) && !double.IsNaN(Z);
+        /// <summary>1 when the vectors point the same way within the angle, -1 when opposite ways, 0 otherwise.</summary>
+        public int IsParallelTo(Vector3d other, double angleTolerance)
+        {
+            double cos = (X * other.X + Y * other.Y + Z * other.Z) / (Length * other.Length);
+            return cos >= Math.Cos(angleTolerance) ? 1 : cos <= -Math.Cos(angleTolerance) ? -1 : 0;
+        }
         /// <summary>Scales to length 1; false, and unchanged, for a zero or non-finite vector.</summary>
         public bool Unitize()
         {

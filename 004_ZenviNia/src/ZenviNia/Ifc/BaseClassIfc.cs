@@ -63,6 +63,7 @@ namespace ZenviNia.Ifc
 		public double ScaleSI { get { return mContext == null || mContext.UnitsInContext == null ? 1 : mContext.UnitsInContext.ScaleSI(IfcUnitEnum.LENGTHUNIT); } }
 
 		public DatabaseIfc() { Factory = new FactoryIfc(this); }
+		public DatabaseIfc(bool generate, ReleaseVersion release) : this() { mRelease = release; }
 		public DatabaseIfc(bool generate, ModelView view) : this()
 		{
 			mModelView = view;
@@ -202,6 +203,30 @@ namespace ZenviNia.Ifc
 				return mGeometricContext;
 			}
 		}
+		/// <summary>A condition that holds the same as one already made is shared; a new one is named Support or Release and numbered.</summary>
+		public IfcBoundaryNodeCondition FindOrCreateBoundaryNodeCondition(bool support, Triple<IfcTranslationalStiffnessSelect> translational, Triple<IfcRotationalStiffnessSelect> rotational)
+		{
+			IfcBoundaryNodeCondition condition = new IfcBoundaryNodeCondition() { TranslationalStiffnessX = translational.X, TranslationalStiffnessY = translational.Y, TranslationalStiffnessZ = translational.Z,
+				RotationalStiffnessX = rotational.X, RotationalStiffnessY = rotational.Y, RotationalStiffnessZ = rotational.Z };
+			string prefix = support ? "Support" : "Release";
+			IfcBoundaryNodeCondition found = mDatabase.OfType<IfcBoundaryNodeCondition>().FirstOrDefault(x => x.Name.StartsWith(prefix) && x.Key == condition.Key);
+			if (found != null)
+				return found;
+			condition.Name = prefix + (mDatabase.OfType<IfcBoundaryNodeCondition>().Count() + 1);
+			mDatabase.appendObject(condition);
+			return condition;
+		}
+		/// <summary>As above, from whether each freedom is rigid.</summary>
+		public IfcBoundaryNodeCondition FindOrCreateBoundaryNodeCondition(bool support, bool x, bool y, bool z, bool xx, bool yy, bool zz)
+		{
+			return FindOrCreateBoundaryNodeCondition(support, new Triple<IfcTranslationalStiffnessSelect>(new IfcTranslationalStiffnessSelect(x), new IfcTranslationalStiffnessSelect(y), new IfcTranslationalStiffnessSelect(z)),
+				new Triple<IfcRotationalStiffnessSelect>(new IfcRotationalStiffnessSelect(xx), new IfcRotationalStiffnessSelect(yy), new IfcRotationalStiffnessSelect(zz)));
+		}
+		IfcSIUnit mSILength = null, mSIArea = null, mSIVolume = null;
+		/// <summary>The metre, square metre and cubic metre, made when first asked for.</summary>
+		public IfcSIUnit SILength { get { return mSILength ?? (mSILength = new IfcSIUnit(mDatabase, IfcUnitEnum.LENGTHUNIT, IfcSIPrefix.NONE, IfcSIUnitName.METRE)); } }
+		public IfcSIUnit SIArea { get { return mSIArea ?? (mSIArea = new IfcSIUnit(mDatabase, IfcUnitEnum.AREAUNIT, IfcSIPrefix.NONE, IfcSIUnitName.SQUARE_METRE)); } }
+		public IfcSIUnit SIVolume { get { return mSIVolume ?? (mSIVolume = new IfcSIUnit(mDatabase, IfcUnitEnum.VOLUMEUNIT, IfcSIPrefix.NONE, IfcSIUnitName.CUBIC_METRE)); } }
 		/// <summary>The model context's subcontext of that identifier, made when first asked for.</summary>
 		public IfcGeometricRepresentationSubContext SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier identifier)
 		{

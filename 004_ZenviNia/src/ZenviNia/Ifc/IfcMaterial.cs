@@ -35,6 +35,26 @@ namespace ZenviNia.Ifc
 				("PoissonRatio", "IFCPOSITIVERATIOMEASURE", poissonRatio), ("ThermalExpansionCoefficient", "IFCTHERMALEXPANSIONCOEFFICIENTMEASURE", thermalExpansionCoefficient));
 			addProperties("Pset_MaterialCommon", ids, ("MassDensity", "IFCMASSDENSITYMEASURE", massDensity));
 		}
+		/// <summary>The mechanical values as SetMechanical sets them, with the steel's in Pset_MaterialSteel.</summary>
+		internal void SetSteel(double yieldStressMechanical, double elasticModulus, double shearModulus, double poissonRatio, double thermalExpansionCoefficient, double massDensity,
+			double yieldStress, double ultimateStress, double ultimateStrain, double hardeningModule, double proportionalStress, double plasticStrain, List<int> ids)
+		{
+			SetMechanical(yieldStressMechanical, elasticModulus, shearModulus, poissonRatio, thermalExpansionCoefficient, massDensity, ids);
+			addProperties("Pset_MaterialSteel", ids, ("YieldStress", "IFCPRESSUREMEASURE", yieldStress), ("UltimateStress", "IFCPRESSUREMEASURE", ultimateStress), ("UltimateStrain", "IFCPOSITIVERATIOMEASURE", ultimateStrain),
+				("HardeningModule", "IFCMODULUSOFELASTICITYMEASURE", hardeningModule), ("ProportionalStress", "IFCPRESSUREMEASURE", proportionalStress), ("PlasticStrain", "IFCPOSITIVERATIOMEASURE", plasticStrain));
+		}
+		/// <summary>The value of a property of this material's property sets; 0 when it has none.</summary>
+		internal double propertyValue(string name)
+		{
+			IfcPropertySingleValue p = Database.OfType<IfcMaterialProperties>().Where(x => x.mMaterial == this).SelectMany(x => x.mProperties).FirstOrDefault(x => x.mName == name);
+			return p == null || double.IsNaN(p.Measure) ? 0 : p.Measure;
+		}
+		/// <summary>The structural values of this material.</summary>
+		internal ZenviNia.Structure.StructMaterial convert()
+		{
+			return new ZenviNia.Structure.StructMaterial() { Name = Name, E = propertyValue("YoungModulus"), G = propertyValue("ShearModulus"), ν = propertyValue("PoissonRatio"),
+				ρ = propertyValue("MassDensity"), Fy = propertyValue("YieldStress"), α = propertyValue("ThermalExpansionCoefficient") };
+		}
 		private void addProperties(string setName, List<int> ids, params (string name, string measureType, double value)[] values)
 		{
 			List<IfcPropertySingleValue> properties = values.Where(x => x.value != 0).Select(x => new IfcPropertySingleValue(Database, x.name, x.measureType, x.value)).ToList();
@@ -69,6 +89,8 @@ namespace ZenviNia.Ifc
 	{
 		internal string mName = "", mDescription = "";
 		internal List<IfcPropertySingleValue> mProperties = new List<IfcPropertySingleValue>();
+		/// <summary>The properties by name.</summary>
+		public Dictionary<string, IfcProperty> Properties { get { return mProperties.ToDictionary(x => x.mName, x => (IfcProperty)x); } }
 		protected IfcExtendedProperties() : base() { }
 		protected IfcExtendedProperties(DatabaseIfc db, string name) : base(db) { mName = name; }
 
@@ -109,7 +131,7 @@ namespace ZenviNia.Ifc
 			get
 			{
 				IfcPropertySingleValue property = mProperties.FirstOrDefault(x => x.mName == "YieldStress");
-				return property == null ? double.NaN : property.mNominalValue;
+				return property == null ? double.NaN : property.Measure;
 			}
 			set
 			{
@@ -117,38 +139,49 @@ namespace ZenviNia.Ifc
 				if (property == null)
 					mProperties.Add(new IfcPropertySingleValue(Database, "YieldStress", "IFCPRESSUREMEASURE", value));
 				else
-					property.mNominalValue = value;
+					property.mNominalValue = IfcValue.Measure("IFCPRESSUREMEASURE", value);
 			}
 		}
 		internal Pset_MaterialSteel() : base() { }
 		public Pset_MaterialSteel(IfcMaterial material) : base("Pset_MaterialSteel", material) { }
 	}
-	/// <summary>A named measure: its type name (as IFCPRESSUREMEASURE) and value, NaN when unset.</summary>
+	/// <summary>A property of a property set.</summary>
 	[Serializable]
-	public class IfcPropertySingleValue : IfcPropertyAbstraction
+	public abstract class IfcProperty : IfcPropertyAbstraction
 	{
-		internal string mName = "", mDescription = "", mMeasureType = "";
-		internal double mNominalValue = double.NaN;
-		internal IfcNamedUnit mUnit = null;
-		internal IfcPropertySingleValue() : base() { }
-		public IfcPropertySingleValue(DatabaseIfc db, string name, string measureType, double value) : base(db)
-		{
-			mName = name;
-			mMeasureType = measureType;
-			mNominalValue = value;
-		}
-
-		protected override string BuildStringSTEP(ReleaseVersion release)
-		{
-			return base.BuildStringSTEP(release) + "," + ParserSTEP.StringOptional(mName) + "," + ParserSTEP.StringOptional(mDescription) + "," +
-				IfcMeasureWithUnit.MeasureToString(mMeasureType, mNominalValue) + "," + ParserSTEP.ObjToLinkString(mUnit);
-		}
+		internal string mName = "", mDescription = "";
+		public string Name { get { return mName; } }
+		protected IfcProperty() : base() { }
+		protected IfcProperty(DatabaseIfc db, string name) : base(db) { mName = name; }
+		protected override string BuildStringSTEP(ReleaseVersion release) { return base.BuildStringSTEP(release) + "," + ParserSTEP.StringOptional(mName) + "," + ParserSTEP.StringOptional(mDescription); }
 		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
 		{
 			base.parseSTEP(str, ref pos, release, len, dictionary);
 			mName = ParserSTEP.Decode(ParserSTEP.StripString(str, ref pos, len));
 			mDescription = ParserSTEP.Decode(ParserSTEP.StripString(str, ref pos, len));
-			mNominalValue = IfcMeasureWithUnit.StripMeasure(str, ref pos, len, out mMeasureType);
+		}
+	}
+	/// <summary>A named value; a measure's number is NaN when unset.</summary>
+	[Serializable]
+	public class IfcPropertySingleValue : IfcProperty
+	{
+		internal IfcValue mNominalValue = null;
+		internal IfcNamedUnit mUnit = null;
+		public IfcValue NominalValue { get { return mNominalValue; } set { mNominalValue = value; } }
+		/// <summary>The value's number when it is a measure, else NaN.</summary>
+		internal double Measure { get { return mNominalValue is IfcMeasureValue m ? m.mMeasure : double.NaN; } }
+		internal IfcPropertySingleValue() : base() { }
+		public IfcPropertySingleValue(DatabaseIfc db, string name, IfcValue value) : base(db, name) { mNominalValue = value; }
+		public IfcPropertySingleValue(DatabaseIfc db, string name, string measureType, double value) : this(db, name, IfcValue.Measure(measureType, value)) { }
+
+		protected override string BuildStringSTEP(ReleaseVersion release)
+		{
+			return base.BuildStringSTEP(release) + "," + (mNominalValue == null ? "$" : mNominalValue.ValueString()) + "," + ParserSTEP.ObjToLinkString(mUnit);
+		}
+		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+		{
+			base.parseSTEP(str, ref pos, release, len, dictionary);
+			mNominalValue = IfcValue.Parse(ParserSTEP.StripField(str, ref pos, len));
 			mUnit = dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcNamedUnit;
 		}
 	}

@@ -47,6 +47,8 @@ namespace ZenviNia.Ifc
 			}
 			return base.DisposeWorker(children);
 		}
+		/// <summary>The analysis member stands for this product.</summary>
+		public void AddMember(IfcStructuralMember member) { new IfcRelAssignsToProduct(member, this); }
 		/// <summary>Maps the product's local coordinates to world coordinates.</summary>
 		public Transform PlacementTransform() { return mObjectPlacement == null ? Transform.Identity : mObjectPlacement.Transform(); }
 		/// <summary>A placement under the host's placement whose frame in world coordinates is plane.</summary>
@@ -174,11 +176,27 @@ namespace ZenviNia.Ifc
 		internal IfcBeam() : base() { }
 		public IfcBeam(IfcObjectDefinition host, IfcBeamType type, Line axis, Vector3d orientation, IfcCardinalPointReference cardinalPoint) : base(host, type, axis, orientation, cardinalPoint) { }
 	}
+	/// <summary>A beam whose shape is its type's profile along its axis.</summary>
+	[Serializable]
+	public partial class IfcBeamStandardCase : IfcBeam
+	{
+		public override string StepClassName { get { return mDatabase.mRelease == ReleaseVersion.IFC4 ? base.StepClassName : "IFCBEAM"; } }
+		internal IfcBeamStandardCase() : base() { }
+		public IfcBeamStandardCase(IfcObjectDefinition host, IfcBeamType type, Line axis, Vector3d orientation, IfcCardinalPointReference cardinalPoint) : base(host, type, axis, orientation, cardinalPoint) { }
+	}
 	[Serializable]
 	public partial class IfcColumn : IfcBuiltElement<IfcColumnTypeEnum>
 	{
 		internal IfcColumn() : base() { }
 		public IfcColumn(IfcObjectDefinition host, IfcColumnType type, Line axis, Vector3d orientation, IfcCardinalPointReference cardinalPoint) : base(host, type, axis, orientation, cardinalPoint) { }
+	}
+	/// <summary>A column whose shape is its type's profile along its axis.</summary>
+	[Serializable]
+	public partial class IfcColumnStandardCase : IfcColumn
+	{
+		public override string StepClassName { get { return mDatabase.mRelease == ReleaseVersion.IFC4 ? base.StepClassName : "IFCCOLUMN"; } }
+		internal IfcColumnStandardCase() : base() { }
+		public IfcColumnStandardCase(IfcObjectDefinition host, IfcColumnType type, Line axis, Vector3d orientation, IfcCardinalPointReference cardinalPoint) : base(host, type, axis, orientation, cardinalPoint) { }
 	}
 	[Serializable]
 	public partial class IfcMember : IfcBuiltElement<IfcMemberTypeEnum>
@@ -239,7 +257,7 @@ namespace ZenviNia.Ifc
 			List<IfcShapeRepresentation> reps = new List<IfcShapeRepresentation>();
 			if (axis)
 				reps.Add(new IfcShapeRepresentation(db.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Axis), new IfcPolyline(db, new Line(Point3d.Origin, new Point3d(length, 0, 0))), ShapeRepresentationType.Curve2D));
-			IfcRectangleProfileDef profile = new IfcRectangleProfileDef(db, type.Name, thickness, length);
+			IfcRectangleProfileDef profile = new IfcRectangleProfileDef(db, type.Name, length, thickness);
 			IfcExtrudedAreaSolid solid = new IfcExtrudedAreaSolid(profile, new IfcAxis2Placement3D(db, new Plane(new Point3d(length / 2, offset + thickness / 2, 0), Vector3d.XAxis, Vector3d.YAxis)), new IfcDirection(db, 0, 0, 1), height);
 			reps.Add(new IfcShapeRepresentation(db.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Body), solid, ShapeRepresentationType.SweptSolid));
 			Representation = new IfcProductDefinitionShape(reps);

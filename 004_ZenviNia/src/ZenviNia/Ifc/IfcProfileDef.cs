@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Linq;
 using Rhino.Geometry;
@@ -9,15 +10,18 @@ namespace ZenviNia.Ifc
 {
 	/// <summary>A cross section. Depth is its overall size along the profile's Y, Width along its X.</summary>
 	[Serializable]
-	public abstract partial class IfcProfileDef : BaseClassIfc
+	public partial class IfcProfileDef : BaseClassIfc
 	{
 		internal IfcProfileTypeEnum mProfileType = IfcProfileTypeEnum.AREA;
 		internal string mProfileName = "";
+		internal List<IfcProfileProperties> mHasProperties = new List<IfcProfileProperties>();
 		public string Name { get { return mProfileName; } set { mProfileName = value; } }
-		public abstract double Depth { get; }
-		public abstract double Width { get; }
-		protected IfcProfileDef() : base() { }
-		protected IfcProfileDef(DatabaseIfc db, string name) : base(db) { mProfileName = name; }
+		public List<IfcProfileProperties> HasProperties { get { return mHasProperties; } }
+		/// <summary>A profile known only by its name has no size.</summary>
+		public virtual double Depth { get { return 0; } }
+		public virtual double Width { get { return 0; } }
+		internal IfcProfileDef() : base() { }
+		public IfcProfileDef(DatabaseIfc db, string name) : base(db) { mProfileName = name; }
 
 		/// <summary>The profile of an ISM section with its dimensions times scale (a circle's Depth is its diameter); null for a shape without one.</summary>
 		internal static IfcProfileDef CreateFromISM(IIsmSection section, DatabaseIfc db, double scale)
@@ -25,9 +29,9 @@ namespace ZenviNia.Ifc
 			switch (section.Shape)
 			{
 				case IsmSectionShape.IShape:
-					return new IfcIShapeProfileDef(db, section.Name, section.Depth * scale, section.Width * scale, section.WebThickness * scale, section.FlangeThickness * scale, double.NaN);
+					return new IfcIShapeProfileDef(db, section.Name, section.Width * scale, section.Depth * scale, section.WebThickness * scale, section.FlangeThickness * scale);
 				case IsmSectionShape.Rectangle:
-					return new IfcRectangleProfileDef(db, section.Name, section.Depth * scale, section.Width * scale);
+					return new IfcRectangleProfileDef(db, section.Name, section.Width * scale, section.Depth * scale);
 				case IsmSectionShape.Circle:
 					return new IfcCircleProfileDef(db, section.Name, section.Depth * scale / 2);
 				default:
@@ -66,13 +70,17 @@ namespace ZenviNia.Ifc
 		public override double Depth { get { return mOverallDepth; } }
 		public override double Width { get { return mOverallWidth; } }
 		internal IfcIShapeProfileDef() : base() { }
-		public IfcIShapeProfileDef(DatabaseIfc db, string name, double depth, double width, double webThickness, double flangeThickness, double filletRadius) : base(db, name)
+		public double OverallWidth { get { return mOverallWidth; } }
+		public double OverallDepth { get { return mOverallDepth; } }
+		public double WebThickness { get { return mWebThickness; } }
+		public double FlangeThickness { get { return mFlangeThickness; } }
+		public double FilletRadius { get { return mFilletRadius; } set { mFilletRadius = value; } }
+		public IfcIShapeProfileDef(DatabaseIfc db, string name, double width, double depth, double webThickness, double flangeThickness) : base(db, name)
 		{
 			mOverallDepth = depth;
 			mOverallWidth = width;
 			mWebThickness = webThickness;
 			mFlangeThickness = flangeThickness;
-			mFilletRadius = filletRadius;
 		}
 
 		protected override string BuildStringSTEP(ReleaseVersion release)
@@ -100,10 +108,12 @@ namespace ZenviNia.Ifc
 		public override double Depth { get { return mYDim; } }
 		public override double Width { get { return mXDim; } }
 		internal IfcRectangleProfileDef() : base() { }
-		public IfcRectangleProfileDef(DatabaseIfc db, string name, double depth, double width) : base(db, name)
+		public double XDim { get { return mXDim; } }
+		public double YDim { get { return mYDim; } }
+		public IfcRectangleProfileDef(DatabaseIfc db, string name, double xDim, double yDim) : base(db, name)
 		{
-			mXDim = width;
-			mYDim = depth;
+			mXDim = xDim;
+			mYDim = yDim;
 		}
 
 		protected override string BuildStringSTEP(ReleaseVersion release) { return base.BuildStringSTEP(release) + "," + ParserSTEP.DoubleToString(mXDim) + "," + ParserSTEP.DoubleToString(mYDim); }
@@ -120,11 +130,11 @@ namespace ZenviNia.Ifc
 	{
 		internal double mWallThickness = 0, mInnerFilletRadius = double.NaN, mOuterFilletRadius = double.NaN;
 		internal IfcRectangleHollowProfileDef() : base() { }
-		public IfcRectangleHollowProfileDef(DatabaseIfc db, string name, double depth, double width, double wallThickness, double outerFilletRadius, double innerFilletRadius) : base(db, name, depth, width)
+		public double WallThickness { get { return mWallThickness; } }
+		public double OuterFilletRadius { get { return mOuterFilletRadius; } }
+		public IfcRectangleHollowProfileDef(DatabaseIfc db, string name, double xDim, double yDim, double wallThickness) : base(db, name, xDim, yDim)
 		{
 			mWallThickness = wallThickness;
-			mOuterFilletRadius = outerFilletRadius;
-			mInnerFilletRadius = innerFilletRadius;
 		}
 
 		protected override string BuildStringSTEP(ReleaseVersion release)
@@ -146,6 +156,7 @@ namespace ZenviNia.Ifc
 		public override double Depth { get { return 2 * mRadius; } }
 		public override double Width { get { return 2 * mRadius; } }
 		internal IfcCircleProfileDef() : base() { }
+		public double Radius { get { return mRadius; } }
 		public IfcCircleProfileDef(DatabaseIfc db, string name, double radius) : base(db, name) { mRadius = radius; }
 
 		protected override string BuildStringSTEP(ReleaseVersion release) { return base.BuildStringSTEP(release) + "," + ParserSTEP.DoubleToString(mRadius); }
@@ -160,6 +171,7 @@ namespace ZenviNia.Ifc
 	{
 		internal double mWallThickness = 0;
 		internal IfcCircleHollowProfileDef() : base() { }
+		public double WallThickness { get { return mWallThickness; } }
 		public IfcCircleHollowProfileDef(DatabaseIfc db, string name, double radius, double wallThickness) : base(db, name, radius) { mWallThickness = wallThickness; }
 
 		protected override string BuildStringSTEP(ReleaseVersion release) { return base.BuildStringSTEP(release) + "," + ParserSTEP.DoubleToString(mWallThickness); }
@@ -170,6 +182,34 @@ namespace ZenviNia.Ifc
 		}
 	}
 	/// <summary>The area inside a closed curve; Depth and Width come from the bounding box of a polyline (0 for other curves).</summary>
+	/// <summary>A trapezium: bottom and top widths, height, and the top's offset from the bottom's left end.</summary>
+	[Serializable]
+	public class IfcTrapeziumProfileDef : IfcParameterizedProfileDef
+	{
+		internal double mBottomXDim = 0, mTopXDim = 0, mYDim = 0, mTopXOffset = 0;
+		public override double Depth { get { return mYDim; } }
+		public override double Width { get { return Math.Max(mBottomXDim, mTopXOffset + mTopXDim) - Math.Min(0, mTopXOffset); } }
+		internal IfcTrapeziumProfileDef() : base() { }
+		public IfcTrapeziumProfileDef(DatabaseIfc db, string name, double bottomXDim, double topXDim, double yDim, double topXOffset) : base(db, name)
+		{
+			mBottomXDim = bottomXDim;
+			mTopXDim = topXDim;
+			mYDim = yDim;
+			mTopXOffset = topXOffset;
+		}
+		protected override string BuildStringSTEP(ReleaseVersion release)
+		{
+			return base.BuildStringSTEP(release) + "," + ParserSTEP.DoubleToString(mBottomXDim) + "," + ParserSTEP.DoubleToString(mTopXDim) + "," + ParserSTEP.DoubleToString(mYDim) + "," + ParserSTEP.DoubleToString(mTopXOffset);
+		}
+		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+		{
+			base.parseSTEP(str, ref pos, release, len, dictionary);
+			mBottomXDim = ParserSTEP.StripDouble(str, ref pos, len);
+			mTopXDim = ParserSTEP.StripDouble(str, ref pos, len);
+			mYDim = ParserSTEP.StripDouble(str, ref pos, len);
+			mTopXOffset = ParserSTEP.StripDouble(str, ref pos, len);
+		}
+	}
 	[Serializable]
 	public class IfcArbitraryClosedProfileDef : IfcProfileDef
 	{

@@ -128,7 +128,7 @@ namespace ZenviNia.Ifc
 			IfcBuilding b = new IfcBuilding(new DatabaseIfc(true, ModelView.Ifc4NotAssigned), "Generated Building");
 			// An empty name lets the length-unit constructor fall back to "Steel Project". A fresh
 			// database is used on every load.
-			IfcProject project = new IfcProject(b, "", IfcUnitAssignment.Length.Metre);
+			IfcProject project = new IfcProject(b, "", IfcUnitAssignment.Length.Meter);
 			b.ImportIsmModel(mdl, 0.001);
 			return project;
 		}

@@ -191,6 +191,8 @@ namespace ZenviNia.Ifc
 		internal IfcProductDefinitionShape() : base() { }
 		public IfcProductDefinitionShape(IfcShapeModel rep) : base(rep.Database) { mRepresentations.Add(rep); }
 		public IfcProductDefinitionShape(List<IfcShapeRepresentation> reps) : base(reps[0].Database) { mRepresentations.AddRange(reps); }
+		/// <summary>The items of type T of its representations.</summary>
+		public List<T> Extract<T>() where T : IfcRepresentationItem { return mRepresentations.SelectMany(x => x.Items).OfType<T>().ToList(); }
 
 		protected override string BuildStringSTEP(ReleaseVersion release)
 		{

@@ -27,6 +27,12 @@ namespace ZenviNia.Ifc
 			}
 			return new string(s);
 		}
+		/// <summary>A logical ".T." or ".F."; ".U." and "$" as UNKNOWN.</summary>
+		public static IfcLogicalEnum StripLogical(string s, ref int pos, int len)
+		{
+			string field = ParserSTEP.StripField(s, ref pos, len);
+			return field == ".T." ? IfcLogicalEnum.TRUE : field == ".F." ? IfcLogicalEnum.FALSE : IfcLogicalEnum.UNKNOWN;
+		}
 		public static Guid DecodeGlobalID(string globalId)
 		{
 			if (string.IsNullOrEmpty(globalId) || globalId.Length != 22)
@@ -145,6 +151,7 @@ namespace ZenviNia.Ifc
 		public List<IfcRepresentationContext> RepresentationContexts { get { return mRepresentationContexts; } }
 		public IfcUnitAssignment UnitsInContext { get { return mUnitsInContext; } set { mUnitsInContext = value; } }
 		public List<IfcRelDeclares> Declares { get { return mDeclares; } }
+		public string LongName { get { return mLongName; } set { mLongName = value ?? ""; } }
 		protected IfcContext() : base() { }
 		protected IfcContext(DatabaseIfc db, string name) : base(db)
 		{
@@ -163,11 +170,13 @@ namespace ZenviNia.Ifc
 		}
 		/// <summary>The types this context declares.</summary>
 		public IEnumerable<IfcObjectDefinition> DeclaredTypes() { return mDeclares.SelectMany(x => x.RelatedDefinitions).OfType<IfcTypeObject>(); }
-		internal void addDeclared(IfcObjectDefinition definition)
+		/// <summary>This context declares the definition, once.</summary>
+		public void AddDeclared(IfcObjectDefinition definition)
 		{
 			if (mDeclares.Count == 0)
 				new IfcRelDeclares(this);
-			mDeclares[0].mRelatedDefinitions.Add(definition);
+			if (!mDeclares[0].mRelatedDefinitions.Contains(definition))
+				mDeclares[0].mRelatedDefinitions.Add(definition);
 		}
 		protected override string BuildStringSTEP(ReleaseVersion release)
 		{
@@ -196,7 +205,7 @@ namespace ZenviNia.Ifc
 		protected IfcTypeObject(DatabaseIfc db, string name) : base(db)
 		{
 			Name = name;
-			db.Context?.addDeclared(this);
+			db.Context?.AddDeclared(this);
 		}
 		public IEnumerable<IfcObject> ObjectTypeOf { get { return mObjectTypeOf == null ? new List<IfcObject>() : mObjectTypeOf.RelatedObjects; } }
 		/// <summary>The material the type is associated with.</summary>
@@ -264,6 +273,7 @@ namespace ZenviNia.Ifc
 	{
 		protected IfcBuiltElementType() : base() { }
 		protected IfcBuiltElementType(IfcMaterialDefinition material, string name) : base(material.Database, name) { MaterialSelect = material; }
+		public IfcMaterialProfileSet getMaterialProfileSet() { return MaterialSelect as IfcMaterialProfileSet; }
 	}
 	/// <summary>A built element type with a predefined type of enumeration T.</summary>
 	[Serializable]

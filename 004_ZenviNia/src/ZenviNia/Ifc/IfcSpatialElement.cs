@@ -18,6 +18,11 @@ namespace ZenviNia.Ifc
 		protected IfcSpatialElement(DatabaseIfc db, string name) : base(db) { Name = name; }
 		protected IfcSpatialElement(IfcObjectDefinition host, string name) : base(host, null, null) { Name = name; }
 		protected IfcSpatialElement(IfcObjectDefinition host, IfcObjectPlacement placement, IfcProductDefinitionShape representation) : base(host, placement, representation) { }
+		/// <summary>The analysis model made for this element, or a new one.</summary>
+		public IfcStructuralAnalysisModel CreateOrFindStructAnalysisModel()
+		{
+			return mDatabase.OfType<IfcStructuralAnalysisModel>().FirstOrDefault(x => x.SharedPlacement == ObjectPlacement) ?? new IfcStructuralAnalysisModel(this, Name + " Analysis", IfcAnalysisModelTypeEnum.LOADING_3D);
+		}
 		internal void addContained(IfcProduct product)
 		{
 			if (mContainsElements.Count == 0)

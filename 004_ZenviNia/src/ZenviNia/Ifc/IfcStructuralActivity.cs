@@ -16,7 +16,7 @@ namespace ZenviNia.Ifc
 		internal IfcRelConnectsStructuralActivity mAssignedToStructuralItem = null;
 		public IfcStructuralLoad AppliedLoad { get { return mAppliedLoad; } }
 		public IfcGlobalOrLocalEnum GlobalOrLocal { get { return mGlobalOrLocal; } }
-		public IfcStructuralItem AssignedToStructuralItem { get { return mAssignedToStructuralItem?.mRelatingElement; } }
+		public IfcRelConnectsStructuralActivity AssignedToStructuralItem { get { return mAssignedToStructuralItem; } }
 		protected IfcStructuralActivity() : base() { }
 		protected IfcStructuralActivity(IfcStructuralLoadGroup loadCase, IfcStructuralItem item, IfcStructuralLoad load, bool global) : base(item.Database)
 		{
@@ -164,6 +164,12 @@ namespace ZenviNia.Ifc
 		public IfcStructuralLoadSingleForce(DatabaseIfc db) : base(db, 6) { }
 		public Vector3d Force { get { return vector(0); } set { setVector(0, value); } }
 		public Vector3d Moment { get { return vector(3); } set { setVector(3, value); } }
+		public double ForceX { get { return value(0); } }
+		public double ForceY { get { return value(1); } }
+		public double ForceZ { get { return value(2); } }
+		public double MomentX { get { return value(3); } }
+		public double MomentY { get { return value(4); } }
+		public double MomentZ { get { return value(5); } }
 	}
 	/// <summary>A displacement and a rotation at a point.</summary>
 	[Serializable]

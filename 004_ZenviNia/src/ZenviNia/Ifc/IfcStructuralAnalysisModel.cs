@@ -39,12 +39,38 @@ namespace ZenviNia.Ifc
 			mLoadedBy.Add(group);
 		}
 		/// <summary>The point connection within tol of point, or a new one there with the condition.</summary>
-		internal IfcStructuralPointConnection FindOrCreatePoint(Point3d point, IfcBoundaryCondition condition, double tol)
+		internal IfcStructuralPointConnection FindOrCreatePoint(Point3d point, IfcBoundaryNodeCondition condition, double tol)
 		{
 			IfcStructuralPointConnection found = mPoints.FirstOrDefault(x => x.Location.DistanceTo(point) <= tol);
 			if (found != null)
 				return found;
 			return new IfcStructuralPointConnection(this, "", new IfcVertexPoint(new IfcCartesianPoint(Database, point))) { AppliedCondition = condition };
+		}
+		/// <summary>As above; a new point connection gets the id.</summary>
+		internal IfcStructuralPointConnection FindOrCreatePoint(Point3d point, IfcBoundaryNodeCondition condition, double tol, int id)
+		{
+			int count = mPoints.Count;
+			IfcStructuralPointConnection point0 = FindOrCreatePoint(point, condition, tol);
+			if (mPoints.Count > count)
+				point0.ID = id;
+			return point0;
+		}
+		/// <summary>How an analysis model is read from, or detected in, a model.</summary>
+		public class ConvertFromIfcOptions
+		{
+			internal DetectOptions mDetect;
+			public string MappingMaterialsFilename { get; set; } = "";
+			public ConvertFromIfcOptions(DetectOptions detect) { mDetect = detect; }
+		}
+		/// <summary>Tolerances, in metres, for finding nodes.</summary>
+		public class DetectOptions
+		{
+			internal double mScaleSI;
+			public double NodeSeekTolerance { get; set; }
+			public double FlexTolerance { get; set; }
+			public double VerticalTolerance { get; set; }
+			public double BraceNodeSeekTolerance { get; set; }
+			public DetectOptions(double scaleSI) { mScaleSI = scaleSI; }
 		}
 		protected override string BuildStringSTEP(ReleaseVersion release)
 		{
@@ -62,9 +88,16 @@ namespace ZenviNia.Ifc
 	}
 
 	/// <summary>A member or connection of an analysis model; its shape is a topology representation.</summary>
-	[Serializable]
-	public abstract partial class IfcStructuralItem : IfcProduct
+	public interface IfcStructuralActivityAssignmentSelect
 	{
+		int StepId { get; }
+	}
+	[Serializable]
+	public abstract partial class IfcStructuralItem : IfcProduct, IfcStructuralActivityAssignmentSelect
+	{
+		/// <summary>A number of the item in the program that made it; not written.</summary>
+		internal int mID = 0;
+		public int ID { get { return mID; } set { mID = value; } }
 		internal List<IfcRelConnectsStructuralActivity> mAssignedStructuralActivity = new List<IfcRelConnectsStructuralActivity>();
 		protected IfcStructuralItem() : base() { }
 		protected IfcStructuralItem(IfcStructuralAnalysisModel model) : base(model.Database, model.SharedPlacement) { model.addItem(this); }
@@ -95,6 +128,10 @@ namespace ZenviNia.Ifc
 	public partial class IfcStructuralPointConnection : IfcStructuralConnection
 	{
 		internal IfcStructuralPointConnection() : base() { }
+		internal IfcAxis2Placement3D mConditionCoordinateSystem = null;
+		public IfcAxis2Placement3D ConditionCoordinateSystem { get { return mConditionCoordinateSystem; } set { mConditionCoordinateSystem = value; } }
+		public new IfcBoundaryNodeCondition AppliedCondition { get { return mAppliedCondition as IfcBoundaryNodeCondition; } set { mAppliedCondition = value; } }
+		public Point3d Coordinates { get { return Location; } }
 		public IfcStructuralPointConnection(IfcStructuralAnalysisModel model, string name, IfcVertexPoint point) : base(model)
 		{
 			Name = name;
@@ -105,12 +142,12 @@ namespace ZenviNia.Ifc
 		public Point3d Location { get { return Vertex.VertexGeometry.Location; } }
 		protected override string BuildStringSTEP(ReleaseVersion release)
 		{
-			return base.BuildStringSTEP(release) + ",$";
+			return base.BuildStringSTEP(release) + "," + ParserSTEP.ObjToLinkString(mConditionCoordinateSystem);
 		}
 		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
 		{
 			base.parseSTEP(str, ref pos, release, len, dictionary);
-			ParserSTEP.StripField(str, ref pos, len);
+			mConditionCoordinateSystem = dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcAxis2Placement3D;
 		}
 	}
 	[Serializable]
@@ -120,6 +157,12 @@ namespace ZenviNia.Ifc
 		public List<IfcRelConnectsStructuralMember> ConnectedBy { get { return mConnectedBy; } }
 		protected IfcStructuralMember() : base() { }
 		protected IfcStructuralMember(IfcStructuralAnalysisModel model) : base(model) { }
+		/// <summary>The material the member is associated with.</summary>
+		public IfcMaterialDefinition MaterialSelect
+		{
+			get { return mHasAssociations.OfType<IfcRelAssociatesMaterial>().Select(x => x.RelatingMaterial).FirstOrDefault(); }
+			set { new IfcRelAssociatesMaterial(value, this); }
+		}
 		/// <summary>The physical element this member stands for.</summary>
 		public IfcProduct Element { get { return mHasAssignments.OfType<IfcRelAssignsToProduct>().Select(x => x.RelatingProduct).FirstOrDefault(); } }
 	}
@@ -130,7 +173,9 @@ namespace ZenviNia.Ifc
 		/// <summary>What holds at one end of the member: the condition of its connection to the point.</summary>
 		public class ExtremityAttributes
 		{
-			public IfcBoundaryCondition Condition { get; set; }
+			public IfcBoundaryNodeCondition BoundaryCondition { get; set; }
+			/// <summary>The end's offset from its point connection; not written.</summary>
+			public Tuple<double, double, double> Eccentricity { get; set; }
 			public ExtremityAttributes() { }
 		}
 		internal IfcStructuralCurveMemberTypeEnum mPredefinedType = IfcStructuralCurveMemberTypeEnum.RIGID_JOINED_MEMBER;
@@ -148,10 +193,37 @@ namespace ZenviNia.Ifc
 				axis = Vector3d.XAxis;
 			mAxis = new IfcDirection(db, axis);
 			Representation = new IfcProductDefinitionShape(new IfcTopologyRepresentation(db.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Reference), new IfcEdge(start.Vertex, end.Vertex)));
-			new IfcRelConnectsStructuralMember(this, start, startAttributes?.Condition);
-			new IfcRelConnectsStructuralMember(this, end, endAttributes?.Condition);
+			new IfcRelConnectsStructuralMember(this, start, startAttributes?.BoundaryCondition);
+			new IfcRelConnectsStructuralMember(this, end, endAttributes?.BoundaryCondition);
 			if (element != null)
 				new IfcRelAssignsToProduct(this, element);
+		}
+		/// <summary>A member between two point connections with its section's Z axis.</summary>
+		public IfcStructuralCurveMember(IfcStructuralAnalysisModel model, IfcStructuralPointConnection start, IfcStructuralPointConnection end, IfcDirection axis, int id) : base(model)
+		{
+			mID = id;
+			mAxis = axis;
+			Representation = new IfcProductDefinitionShape(new IfcTopologyRepresentation(Database.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Reference), new IfcEdge(start.Vertex, end.Vertex)));
+			new IfcRelConnectsStructuralMember(this, start, null);
+			new IfcRelConnectsStructuralMember(this, end, null);
+		}
+		/// <summary>As above, with the conditions at its ends and its material profile.</summary>
+		public IfcStructuralCurveMember(IfcStructuralAnalysisModel model, IfcStructuralPointConnection start, ExtremityAttributes startAttributes, IfcStructuralPointConnection end, ExtremityAttributes endAttributes, IfcMaterialProfile profile, Vector3d axis, int id)
+			: this(model, start, end, new IfcDirection(model.Database, axis), id)
+		{
+			mConnectedBy[0].mAppliedCondition = startAttributes?.BoundaryCondition;
+			mConnectedBy[1].mAppliedCondition = endAttributes?.BoundaryCondition;
+			if (profile != null)
+				MaterialSelect = profile;
+		}
+		/// <summary>The member's material and profile: its own material profile, else its element's type's.</summary>
+		public void MaterialProfile(ref IfcMaterial material, ref IfcProfileDef profile)
+		{
+			IfcMaterialProfile materialProfile = MaterialSelect as IfcMaterialProfile ?? ((Element as IfcObject)?.RelatingType?.MaterialSelect as IfcMaterialProfileSet)?.MaterialProfiles.FirstOrDefault();
+			if (materialProfile == null)
+				return;
+			material = materialProfile.mMaterial;
+			profile = materialProfile.Profile;
 		}
 		/// <summary>The point connections at its ends, start first.</summary>
 		public List<IfcStructuralPointConnection> Points { get { return mConnectedBy.Select(x => x.RelatedStructuralConnection).OfType<IfcStructuralPointConnection>().ToList(); } }
@@ -172,7 +244,26 @@ namespace ZenviNia.Ifc
 	{
 		internal IfcStructuralSurfaceMemberTypeEnum mPredefinedType = IfcStructuralSurfaceMemberTypeEnum.SHELL;
 		internal double mThickness = double.NaN;
+		public double Thickness { get { return mThickness; } }
 		internal IfcStructuralSurfaceMember() : base() { }
+		/// <summary>A member over a face, with the thickness and material of its layer.</summary>
+		public IfcStructuralSurfaceMember(IfcStructuralAnalysisModel model, IfcObjectPlacement placement, IfcFace face, IfcStructuralSurfaceMemberTypeEnum type, IfcMaterialLayer layer, int id)
+			: this(model, new IfcTopologyRepresentation(model.Database.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Reference), face), type, layer, id) { ObjectPlacement = placement ?? ObjectPlacement; }
+		/// <summary>A member over a face set.</summary>
+		public IfcStructuralSurfaceMember(IfcStructuralAnalysisModel model, IfcTessellatedFaceSet faceSet, IfcStructuralSurfaceMemberTypeEnum type, IfcMaterialLayer layer, int id)
+			: this(model, new IfcShapeRepresentation(model.Database.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Reference), faceSet, ShapeRepresentationType.Tessellation), type, layer, id) { }
+		IfcStructuralSurfaceMember(IfcStructuralAnalysisModel model, IfcShapeModel representation, IfcStructuralSurfaceMemberTypeEnum type, IfcMaterialLayer layer, int id) : base(model)
+		{
+			mID = id;
+			mPredefinedType = type;
+			Representation = new IfcProductDefinitionShape(representation);
+			if (layer != null)
+			{
+				mThickness = layer.mLayerThickness;
+				if (layer.mMaterial != null)
+					MaterialSelect = layer.mMaterial;
+			}
+		}
 		protected override string BuildStringSTEP(ReleaseVersion release)
 		{
 			return base.BuildStringSTEP(release) + ",." + mPredefinedType + ".," + ParserSTEP.DoubleOptionalToString(mThickness);
@@ -228,6 +319,7 @@ namespace ZenviNia.Ifc
 	{
 		internal IfcStructuralItem mRelatingElement = null;
 		internal IfcStructuralActivity mRelatedStructuralActivity = null;
+		public IfcStructuralActivityAssignmentSelect RelatingElement { get { return mRelatingElement; } }
 		internal IfcRelConnectsStructuralActivity() : base() { }
 		public IfcRelConnectsStructuralActivity(IfcStructuralItem item, IfcStructuralActivity activity) : base(item.Database) { connect(item, activity); }
 		void connect(IfcStructuralItem item, IfcStructuralActivity activity)
@@ -265,6 +357,76 @@ namespace ZenviNia.Ifc
 		{
 			mName = ParserSTEP.Decode(ParserSTEP.StripString(str, ref pos, len));
 		}
+	}
+
+	/// <summary>The condition at a node: for each freedom, rigid, free, or a spring stiffness.</summary>
+	[Serializable]
+	public partial class IfcBoundaryNodeCondition : IfcBoundaryCondition
+	{
+		public IfcTranslationalStiffnessSelect TranslationalStiffnessX { get; set; }
+		public IfcTranslationalStiffnessSelect TranslationalStiffnessY { get; set; }
+		public IfcTranslationalStiffnessSelect TranslationalStiffnessZ { get; set; }
+		public IfcRotationalStiffnessSelect RotationalStiffnessX { get; set; }
+		public IfcRotationalStiffnessSelect RotationalStiffnessY { get; set; }
+		public IfcRotationalStiffnessSelect RotationalStiffnessZ { get; set; }
+		internal IfcBoundaryNodeCondition() : base() { }
+		public IfcBoundaryNodeCondition(DatabaseIfc db, string name, IfcTranslationalStiffnessSelect x, IfcTranslationalStiffnessSelect y, IfcTranslationalStiffnessSelect z, IfcRotationalStiffnessSelect xx, IfcRotationalStiffnessSelect yy, IfcRotationalStiffnessSelect zz) : base(db, name)
+		{
+			TranslationalStiffnessX = x;
+			TranslationalStiffnessY = y;
+			TranslationalStiffnessZ = z;
+			RotationalStiffnessX = xx;
+			RotationalStiffnessY = yy;
+			RotationalStiffnessZ = zz;
+		}
+		IfcStiffnessSelect[] stiffnesses { get { return new IfcStiffnessSelect[] { TranslationalStiffnessX, TranslationalStiffnessY, TranslationalStiffnessZ, RotationalStiffnessX, RotationalStiffnessY, RotationalStiffnessZ }; } }
+		/// <summary>The six freedoms as text, the same for conditions that hold the same.</summary>
+		internal string Key { get { return string.Join(",", stiffnesses.Select(x => x == null ? "$" : x.ValueString())); } }
+		protected override string BuildStringSTEP(ReleaseVersion release) { return base.BuildStringSTEP(release) + "," + Key; }
+		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+		{
+			base.parseSTEP(str, ref pos, release, len, dictionary);
+			TranslationalStiffnessX = IfcStiffnessSelect.Parse<IfcTranslationalStiffnessSelect>(ParserSTEP.StripField(str, ref pos, len));
+			TranslationalStiffnessY = IfcStiffnessSelect.Parse<IfcTranslationalStiffnessSelect>(ParserSTEP.StripField(str, ref pos, len));
+			TranslationalStiffnessZ = IfcStiffnessSelect.Parse<IfcTranslationalStiffnessSelect>(ParserSTEP.StripField(str, ref pos, len));
+			RotationalStiffnessX = IfcStiffnessSelect.Parse<IfcRotationalStiffnessSelect>(ParserSTEP.StripField(str, ref pos, len));
+			RotationalStiffnessY = IfcStiffnessSelect.Parse<IfcRotationalStiffnessSelect>(ParserSTEP.StripField(str, ref pos, len));
+			RotationalStiffnessZ = IfcStiffnessSelect.Parse<IfcRotationalStiffnessSelect>(ParserSTEP.StripField(str, ref pos, len));
+		}
+	}
+	/// <summary>A freedom's stiffness: rigid (true), free (false), or a spring stiffness, written as IFCBOOLEAN or a stiffness measure.</summary>
+	[Serializable]
+	public abstract class IfcStiffnessSelect
+	{
+		internal bool mRigid = false;
+		public bool Rigid { get { return mRigid; } }
+		public IfcMeasureValue Stiffness { get; protected set; }
+		internal string ValueString() { return Stiffness == null ? "IFCBOOLEAN(" + ParserSTEP.BoolToString(mRigid) + ")" : Stiffness.ValueString(); }
+		internal static T Parse<T>(string field) where T : IfcStiffnessSelect, new()
+		{
+			if (field == "$")
+				return null;
+			T t = new T();
+			if (field.StartsWith("IFCBOOLEAN"))
+				t.mRigid = field.Contains(".T.");
+			else
+				t.Stiffness = IfcValue.Parse(field) as IfcMeasureValue;
+			return t;
+		}
+	}
+	[Serializable]
+	public class IfcTranslationalStiffnessSelect : IfcStiffnessSelect
+	{
+		public IfcTranslationalStiffnessSelect() { }
+		public IfcTranslationalStiffnessSelect(bool rigid) { mRigid = rigid; }
+		public IfcTranslationalStiffnessSelect(double stiffness) { Stiffness = new IfcLinearStiffnessMeasure(stiffness); }
+	}
+	[Serializable]
+	public class IfcRotationalStiffnessSelect : IfcStiffnessSelect
+	{
+		public IfcRotationalStiffnessSelect() { }
+		public IfcRotationalStiffnessSelect(bool rigid) { mRigid = rigid; }
+		public IfcRotationalStiffnessSelect(double stiffness) { Stiffness = new IfcRotationalStiffnessMeasure(stiffness); }
 	}
 
 	/// <summary>Results of analysing a load group.</summary>

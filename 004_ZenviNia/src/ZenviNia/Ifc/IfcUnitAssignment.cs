@@ -10,11 +10,12 @@ namespace ZenviNia.Ifc
 	[Serializable]
 	public class IfcUnitAssignment : BaseClassIfc
 	{
-		public enum Length { Millimetre, Centimetre, Metre, Foot, Inch }
+		public enum Length { Millimetre, Centimetre, Meter, Foot, Inch }
 
-		internal List<IfcNamedUnit> mUnits = new List<IfcNamedUnit>();
-		public List<IfcNamedUnit> Units { get { return mUnits; } }
+		internal List<IfcUnit> mUnits = new List<IfcUnit>();
+		public List<IfcUnit> Units { get { return mUnits; } }
 		internal IfcUnitAssignment() : base() { }
+		public IfcUnitAssignment(List<IfcUnit> units) : base(((BaseClassIfc)units[0]).Database) { mUnits.AddRange(units); }
 		public IfcUnitAssignment(DatabaseIfc db, Length length) : base(db)
 		{
 			switch (length)
@@ -40,20 +41,20 @@ namespace ZenviNia.Ifc
 		/// <summary>The SI value of one unit of the type: 0.001 for millimetres, 0.3048 for feet, 1 when the type has no unit here.</summary>
 		public double ScaleSI(IfcUnitEnum type)
 		{
-			IfcNamedUnit unit = mUnits.FirstOrDefault(x => x.mUnitType == type);
+			IfcNamedUnit unit = mUnits.OfType<IfcNamedUnit>().FirstOrDefault(x => x.mUnitType == type);
 			return unit == null ? 1 : unit.SIFactor;
 		}
 
-		protected override string BuildStringSTEP(ReleaseVersion release) { return base.BuildStringSTEP(release) + "," + ParserSTEP.ListLinksToString(mUnits); }
+		protected override string BuildStringSTEP(ReleaseVersion release) { return base.BuildStringSTEP(release) + "," + ParserSTEP.ListLinksToString(mUnits.Cast<BaseClassIfc>()); }
 		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
 		{
 			base.parseSTEP(str, ref pos, release, len, dictionary);
-			mUnits = ParserSTEP.StripListLink(str, ref pos, len).Select(x => dictionary[x]).OfType<IfcNamedUnit>().ToList();
+			mUnits = ParserSTEP.StripListLink(str, ref pos, len).Select(x => dictionary[x]).OfType<IfcUnit>().ToList();
 		}
 	}
 	/// <summary>A unit of one type; an SI unit writes its Dimensions as derived ("*").</summary>
 	[Serializable]
-	public abstract class IfcNamedUnit : BaseClassIfc
+	public abstract class IfcNamedUnit : BaseClassIfc, IfcUnit
 	{
 		internal IfcDimensionalExponents mDimensions = null;
 		internal IfcUnitEnum mUnitType = IfcUnitEnum.LENGTHUNIT;
@@ -120,6 +121,10 @@ namespace ZenviNia.Ifc
 			mName = name;
 			mConversionFactor = conversionFactor;
 		}
+		/// <summary>The dimensions follow from the unit's type: length, area, volume, mass, force or temperature.</summary>
+		public IfcConversionBasedUnit(IfcUnitEnum type, string name, IfcMeasureWithUnit conversionFactor)
+			: this(new IfcDimensionalExponents(conversionFactor.Database, type == IfcUnitEnum.LENGTHUNIT ? 1 : type == IfcUnitEnum.AREAUNIT ? 2 : type == IfcUnitEnum.VOLUMEUNIT ? 3 : type == IfcUnitEnum.FORCEUNIT ? 1 : 0,
+				type == IfcUnitEnum.MASSUNIT || type == IfcUnitEnum.FORCEUNIT ? 1 : 0, type == IfcUnitEnum.FORCEUNIT ? -2 : 0, 0, type == IfcUnitEnum.THERMODYNAMICTEMPERATUREUNIT ? 1 : 0, 0, 0), type, name, conversionFactor) { }
 
 		protected override string BuildStringSTEP(ReleaseVersion release) { return base.BuildStringSTEP(release) + "," + ParserSTEP.StringOptional(mName) + "," + ParserSTEP.ObjToLinkString(mConversionFactor); }
 		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
@@ -143,6 +148,7 @@ namespace ZenviNia.Ifc
 			mValueComponent = value;
 			mUnitComponent = unit;
 		}
+		public IfcMeasureWithUnit(IfcMeasureValue value, IfcNamedUnit unit) : this(value.mTypeName, value.mMeasure, unit) { }
 		/// <summary>A typed value as IFCLENGTHMEASURE(0.3048); NaN is "$".</summary>
 		internal static string MeasureToString(string measureType, double value) { return double.IsNaN(value) ? "$" : measureType + "(" + ParserSTEP.DoubleToString(value) + ")"; }
 		/// <summary>Reads a typed value written by MeasureToString.</summary>
@@ -178,6 +184,50 @@ namespace ZenviNia.Ifc
 			base.parseSTEP(str, ref pos, release, len, dictionary);
 			for (int i = 0; i < mExponents.Length; i++)
 				mExponents[i] = ParserSTEP.StripInt(str, ref pos, len);
+		}
+	}
+	/// <summary>A unit of a project: named or derived.</summary>
+	public interface IfcUnit { }
+	/// <summary>A unit made of powers of named units, as kilograms per cubic metre.</summary>
+	[Serializable]
+	public class IfcDerivedUnit : BaseClassIfc, IfcUnit
+	{
+		internal List<IfcDerivedUnitElement> mElements = new List<IfcDerivedUnitElement>();
+		internal IfcDerivedUnitEnum mUnitType = IfcDerivedUnitEnum.USERDEFINED;
+		internal IfcDerivedUnit() : base() { }
+		public IfcDerivedUnit(IfcDerivedUnitElement element, IfcDerivedUnitEnum type) : base(element.Database)
+		{
+			mElements.Add(element);
+			mUnitType = type;
+		}
+		public IfcDerivedUnit(IfcDerivedUnitElement element1, IfcDerivedUnitElement element2, IfcDerivedUnitEnum type) : this(element1, type) { mElements.Add(element2); }
+		protected override string BuildStringSTEP(ReleaseVersion release) { return base.BuildStringSTEP(release) + "," + ParserSTEP.ListLinksToString(mElements) + ",." + mUnitType + ".,$"; }
+		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+		{
+			base.parseSTEP(str, ref pos, release, len, dictionary);
+			mElements = ParserSTEP.StripListLink(str, ref pos, len).Select(x => dictionary[x] as IfcDerivedUnitElement).ToList();
+			Enum.TryParse(ParserSTEP.StripEnum(str, ref pos, len), true, out mUnitType);
+			ParserSTEP.StripField(str, ref pos, len);
+		}
+	}
+	/// <summary>A named unit to a power.</summary>
+	[Serializable]
+	public class IfcDerivedUnitElement : BaseClassIfc
+	{
+		internal IfcNamedUnit mUnit = null;
+		internal int mExponent = 1;
+		internal IfcDerivedUnitElement() : base() { }
+		public IfcDerivedUnitElement(IfcNamedUnit unit, int exponent) : base(unit.Database)
+		{
+			mUnit = unit;
+			mExponent = exponent;
+		}
+		protected override string BuildStringSTEP(ReleaseVersion release) { return base.BuildStringSTEP(release) + "," + ParserSTEP.ObjToLinkString(mUnit) + "," + ParserSTEP.IntToString(mExponent); }
+		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+		{
+			base.parseSTEP(str, ref pos, release, len, dictionary);
+			mUnit = dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcNamedUnit;
+			mExponent = ParserSTEP.StripInt(str, ref pos, len);
 		}
 	}
 }

@@ -14,18 +14,18 @@ namespace ZenviNia.Ifc
 		internal IIsmMaterial mIsmMaterial = null;
 		double? property(string name)
 		{
-			IfcPropertySingleValue p = Database.OfType<IfcMaterialProperties>().Where(x => x.mMaterial == this).SelectMany(x => x.mProperties).FirstOrDefault(x => x.mName == name);
-			return p == null || double.IsNaN(p.mNominalValue) ? (double?)null : p.mNominalValue;
+			double value = propertyValue(name);
+			return value == 0 ? (double?)null : value;
 		}
-		/// <summary>A steel or a concrete, by the material's category; other materials are not written.</summary>
+		/// <summary>A concrete when the material's category says so, else a steel when it has an elastic modulus; others, as rebar grades, are not written.</summary>
 		internal void fwq(IIsmApi ism, IIsmModel mdl)
 		{
-			if (string.Compare(Category, "Steel", true) == 0)
-				mIsmMaterial = new IsmSteel { Name = Name, ElasticModulus = property("YoungModulus"), PoissonsRatio = property("PoissonRatio"), ThermalExpansionCoefficient = property("ThermalExpansionCoefficient") };
-			else if (string.Compare(Category, "Concrete", true) == 0)
+			if (string.Compare(Category, "Concrete", true) == 0)
 				mIsmMaterial = new IsmConcrete { Name = Name, SpecifiedElasticModulus = property("YoungModulus"), PoissonsRatio = property("PoissonRatio"), ThermalExpansionCoefficient = property("ThermalExpansionCoefficient"), UnitMass = property("MassDensity") };
-			else
+			else if (property("YoungModulus") == null)
 				return;
+			else
+				mIsmMaterial = new IsmSteel { Name = Name, ElasticModulus = property("YoungModulus"), PoissonsRatio = property("PoissonRatio"), ThermalExpansionCoefficient = property("ThermalExpansionCoefficient") };
 			mdl.Add(mIsmMaterial);
 		}
 	}
@@ -206,7 +206,7 @@ namespace ZenviNia.Ifc
 		/// <summary>A point action becomes a point load at its node, a curve action a load per length along its member; others are not written.</summary>
 		internal void exportAction(IIsmLoadCase loadCase)
 		{
-			IfcStructuralItem item = AssignedToStructuralItem;
+			IfcStructuralItem item = AssignedToStructuralItem?.mRelatingElement;
 			if (mAppliedLoad is IfcStructuralLoadSingleForce force && item is IfcStructuralPointConnection point && point.mIsmNode != null)
 				loadCase.Loads.Add(new IsmPointLoad { Node = point.mIsmNode, Force = ismVector(force.Force), Moment = ismVector(force.Moment * 1000) });
 			else if (mAppliedLoad is IfcStructuralLoadLinearForce linear && (item as IfcStructuralMember)?.Element is IfcElement element && element.mIsmMember is IIsmCurveMember member)

@@ -28,13 +28,6 @@ namespace ZenviNia.Structure
         internal static string UserStringKey = EmbeddedResourceLoader.GetResourceString(24460);
         internal static string LayerName = EmbeddedResourceLoader.GetResourceString(24423);
 
-        public class ModelInformation
-        {
-            public string Title { get { return title; } set { title = value; } }
-            public string SubTitle { get { return subTitle; } set { subTitle = value; } }
-            public string JobNumber { get { return jobNumber; } set { jobNumber = value; } }
-            private string title = "", subTitle = "", jobNumber = "";
-        }
         internal ModelInformation Information = new ModelInformation();
         internal bool useDefaults = true;
         internal bool isInitialized;
