@@ -9,20 +9,7 @@ using Rhino.Geometry;
 namespace Rhino.DocObjects
 {
     /// <summary>What an object carries besides its geometry: its user strings.</summary>
-    public class ObjectAttributes
-    {
-        readonly Dictionary<string, string> mUserStrings = new Dictionary<string, string>();
-        public bool SetUserString(string key, string value)
-        {
-            mUserStrings[key] = value;
-            return true;
-        }
-        public string GetUserString(string key)
-        {
-            string value;
-            return mUserStrings.TryGetValue(key, out value) ? value : null;
-        }
-    }
+    public class ObjectAttributes : Rhino.Runtime.UserStrings { }
 
     public class RhinoObject
     {

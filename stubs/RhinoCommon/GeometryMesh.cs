@@ -3,19 +3,8 @@ using System.Collections.Generic;
 
 namespace Rhino.Geometry
 {
-    public class Mesh
+    public class Mesh : Rhino.Runtime.UserStrings
     {
-        readonly Dictionary<string, string> mUserStrings = new Dictionary<string, string>();
-        public bool SetUserString(string key, string value)
-        {
-            mUserStrings[key] = value;
-            return true;
-        }
-        public string GetUserString(string key)
-        {
-            string value;
-            return mUserStrings.TryGetValue(key, out value) ? value : null;
-        }
         public MeshVertexList Vertices { get; } = new MeshVertexList();
         public MeshFaceList Faces { get; } = new MeshFaceList();
         /// <summary>Adds other's vertices and faces, renumbering its faces after this mesh's vertices.</summary>
@@ -69,5 +58,24 @@ namespace Rhino.Geometry
     public class MeshingParameters
     {
         public static MeshingParameters Default => new MeshingParameters();
+    }
+}
+
+namespace Rhino.Runtime
+{
+    /// <summary>Text values by key that an object carries.</summary>
+    public abstract class UserStrings
+    {
+        readonly Dictionary<string, string> mUserStrings = new Dictionary<string, string>();
+        public bool SetUserString(string key, string value)
+        {
+            mUserStrings[key] = value;
+            return true;
+        }
+        public string GetUserString(string key)
+        {
+            string value;
+            return mUserStrings.TryGetValue(key, out value) ? value : null;
+        }
     }
 }

@@ -286,8 +286,7 @@ namespace ZenviNia.Ifc
 		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
 		{
 			base.parseSTEP(str, ref pos, release, len, dictionary);
-			for (int i = 0; i < 6; i++)
-				ParserSTEP.StripField(str, ref pos, len);
+				ParserSTEP.SkipFields(str, ref pos, len, 6);
 		}
 	}
 	/// <summary>A type of reinforcing bar: its nominal diameter, area and surface.</summary>

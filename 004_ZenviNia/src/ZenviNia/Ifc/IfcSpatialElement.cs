@@ -85,8 +85,7 @@ namespace ZenviNia.Ifc
 		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
 		{
 			base.parseSTEP(str, ref pos, release, len, dictionary);
-			for (int i = 0; i < 5; i++)
-				ParserSTEP.StripField(str, ref pos, len);
+				ParserSTEP.SkipFields(str, ref pos, len, 5);
 		}
 	}
 	/// <summary>A storey of a building at an elevation.</summary>

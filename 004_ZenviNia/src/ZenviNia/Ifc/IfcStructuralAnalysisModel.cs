@@ -309,8 +309,7 @@ namespace ZenviNia.Ifc
 			IfcStructuralMember member = dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcStructuralMember;
 			connect(member, dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcStructuralConnection);
 			mAppliedCondition = dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcBoundaryCondition;
-			for (int i = 0; i < 3; i++)
-				ParserSTEP.StripField(str, ref pos, len);
+				ParserSTEP.SkipFields(str, ref pos, len, 3);
 		}
 	}
 	/// <summary>An activity acting on an item.</summary>
@@ -441,8 +440,7 @@ namespace ZenviNia.Ifc
 		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
 		{
 			base.parseSTEP(str, ref pos, release, len, dictionary);
-			for (int i = 0; i < 3; i++)
-				ParserSTEP.StripField(str, ref pos, len);
+				ParserSTEP.SkipFields(str, ref pos, len, 3);
 		}
 	}
 

@@ -111,6 +111,12 @@ namespace ZenviNia.STEP
 				pos++;
 			return field;
 		}
+		/// <summary>Passes over the next count fields.</summary>
+		public static void SkipFields(string s, ref int pos, int len, int count)
+		{
+			for (int i = 0; i < count; i++)
+				StripField(s, ref pos, len);
+		}
 		/// <summary>A link "#12" as 12; "$" or "*" as 0.</summary>
 		public static int StripLink(string s, ref int pos, int len) { return ParseLink(StripField(s, ref pos, len)); }
 		public static int ParseLink(string field) { return field.StartsWith("#") ? int.Parse(field.Substring(1), NumberFormat) : 0; }
