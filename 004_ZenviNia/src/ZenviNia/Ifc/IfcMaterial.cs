@@ -93,6 +93,15 @@ namespace ZenviNia.Ifc
 		public Dictionary<string, IfcProperty> Properties { get { return mProperties.ToDictionary(x => x.mName, x => (IfcProperty)x); } }
 		protected IfcExtendedProperties() : base() { }
 		protected IfcExtendedProperties(DatabaseIfc db, string name) : base(db) { mName = name; }
+		/// <summary>Sets the named property's measure, adding the property when there is none.</summary>
+		internal void setMeasure(string name, string measureType, double value)
+		{
+			IfcPropertySingleValue property = mProperties.FirstOrDefault(x => x.mName == name);
+			if (property == null)
+				mProperties.Add(new IfcPropertySingleValue(Database, name, measureType, value));
+			else
+				property.mNominalValue = IfcValue.Measure(measureType, value);
+		}
 
 		protected override string BuildStringSTEP(ReleaseVersion release)
 		{
@@ -133,14 +142,7 @@ namespace ZenviNia.Ifc
 				IfcPropertySingleValue property = mProperties.FirstOrDefault(x => x.mName == "YieldStress");
 				return property == null ? double.NaN : property.Measure;
 			}
-			set
-			{
-				IfcPropertySingleValue property = mProperties.FirstOrDefault(x => x.mName == "YieldStress");
-				if (property == null)
-					mProperties.Add(new IfcPropertySingleValue(Database, "YieldStress", "IFCPRESSUREMEASURE", value));
-				else
-					property.mNominalValue = IfcValue.Measure("IFCPRESSUREMEASURE", value);
-			}
+			set { setMeasure("YieldStress", "IFCPRESSUREMEASURE", value); }
 		}
 		internal Pset_MaterialSteel() : base() { }
 		public Pset_MaterialSteel(IfcMaterial material) : base("Pset_MaterialSteel", material) { }

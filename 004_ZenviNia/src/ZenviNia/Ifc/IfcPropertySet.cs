@@ -58,14 +58,6 @@ namespace ZenviNia.Ifc
 			mProfileDefinition = profile;
 			profile.mHasProperties.Add(this);
 		}
-		internal void setMeasure(string name, string measureType, double value)
-		{
-			IfcPropertySingleValue property = mProperties.FirstOrDefault(x => x.mName == name);
-			if (property == null)
-				mProperties.Add(new IfcPropertySingleValue(Database, name, measureType, value));
-			else
-				property.mNominalValue = IfcValue.Measure(measureType, value);
-		}
 		protected override string BuildStringSTEP(ReleaseVersion release) { return base.BuildStringSTEP(release) + "," + ParserSTEP.ObjToLinkString(mProfileDefinition); }
 		internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
 		{

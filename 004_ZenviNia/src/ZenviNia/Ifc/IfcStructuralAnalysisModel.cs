@@ -184,19 +184,16 @@ namespace ZenviNia.Ifc
 		public IfcDirection Axis { get { return mAxis; } }
 		internal IfcStructuralCurveMember() : base() { }
 		/// <summary>Axis is the section's depth direction: the element's, or else world Z (world X for a vertical member).</summary>
-		public IfcStructuralCurveMember(IfcStructuralAnalysisModel model, IfcElement element, IfcStructuralPointConnection start, ExtremityAttributes startAttributes, IfcStructuralPointConnection end, ExtremityAttributes endAttributes) : base(model)
+		public IfcStructuralCurveMember(IfcStructuralAnalysisModel model, IfcElement element, IfcStructuralPointConnection start, ExtremityAttributes startAttributes, IfcStructuralPointConnection end, ExtremityAttributes endAttributes)
+			: this(model, start, startAttributes, end, endAttributes, null, depthAxis(element, end.Location - start.Location, model.Database.Tolerance), 0)
 		{
-			DatabaseIfc db = model.Database;
-			Vector3d along = end.Location - start.Location;
-			Vector3d axis = element == null ? Vector3d.ZAxis : element.ObjectPlacement.getPlacement().YAxis;
-			if (Vector3d.CrossProduct(along, axis).Length < db.Tolerance)
-				axis = Vector3d.XAxis;
-			mAxis = new IfcDirection(db, axis);
-			Representation = new IfcProductDefinitionShape(new IfcTopologyRepresentation(db.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Reference), new IfcEdge(start.Vertex, end.Vertex)));
-			new IfcRelConnectsStructuralMember(this, start, startAttributes?.BoundaryCondition);
-			new IfcRelConnectsStructuralMember(this, end, endAttributes?.BoundaryCondition);
 			if (element != null)
 				new IfcRelAssignsToProduct(this, element);
+		}
+		static Vector3d depthAxis(IfcElement element, Vector3d along, double tolerance)
+		{
+			Vector3d axis = element == null ? Vector3d.ZAxis : element.ObjectPlacement.getPlacement().YAxis;
+			return Vector3d.CrossProduct(along, axis).Length < tolerance ? Vector3d.XAxis : axis;
 		}
 		/// <summary>A member between two point connections with its section's Z axis.</summary>
 		public IfcStructuralCurveMember(IfcStructuralAnalysisModel model, IfcStructuralPointConnection start, IfcStructuralPointConnection end, IfcDirection axis, int id) : base(model)
