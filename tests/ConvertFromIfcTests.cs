@@ -48,7 +48,9 @@ namespace ZenviNia.Tests
             IIsmCurveMember c1 = after.GetCurveMembers().First(x => x.ShortId == "C1"), b1 = after.GetCurveMembers().First(x => x.ShortId == "B1");
             Assert.Same(c1.LastNode, b1.FirstNode);
             Assert.Equal(Surfaces(before), Surfaces(after));
-            Assert.Equal(before.GetLoadCases().Select(x => x.Name + " " + x.LoadCause), after.GetLoadCases().Select(x => x.Name + " " + x.LoadCause));
+            System.Func<IIsmModel, IEnumerable<string>> cases = m => m.GetLoadCases().Select(x => x.Name + " " + x.LoadCause + " " + x.IncludesSelfWeightLoads);
+            Assert.Equal(new[] { "Dead ismLUPermanent True" }, cases(after));
+            Assert.Equal(cases(before), cases(after));
         }
 
         [Fact]

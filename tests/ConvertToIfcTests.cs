@@ -35,6 +35,11 @@ namespace ZenviNia.Tests
             Assert.Matches("IFCBUILDINGSTOREY\\('[^']+',\\$,'Level 2',.*,3\\.5\\);", step);
             Assert.Matches("=IFCISHAPEPROFILEDEF\\(\\.AREA\\.,'IPE200',\\$,0\\.1,0\\.2,0\\.0056,0\\.0085", step);
             Assert.Matches("=IFCMATERIALPROFILE\\('IPE200-S355',\\$,#\\d+,#\\d+", step);
+            Assert.Contains("'YoungModulus',$,IFCMODULUSOFELASTICITYMEASURE(210000000000.)", step);
+            Assert.Contains("'MassDensity',$,IFCMASSDENSITYMEASURE(2400.)", step);
+            Assert.Matches("=IFCREINFORCINGBARTYPE\\(.*'B12',.*,0\\.012,0\\.000113,", step);
+            Assert.Contains("'YieldStress',$,IFCPRESSUREMEASURE(500000000.)", step);
+            Assert.Matches("=IFCSTRUCTURALLOADCASE\\('[^']+',\\$,'Dead',.*,\\(0\\.,0\\.,-1\\.\\)\\);", step);
         }
 
         [Fact]

@@ -47,6 +47,7 @@ namespace ZenviNia.Tests
             Assert.Empty(import.RuntimeMessages(GH_RuntimeMessageLevel.Error));
             Assert.Equal(8, import.Params.Output[0].VolatileData.Count);
             Assert.Equal(9, import.Params.Output[1].VolatileData.Count);
+            Assert.Equal(2.1e8, Values<FemMaterial>(import, 5).Single(x => x.name == "S355").E(0), 3);
             string ism = Path.GetTempFileName();
             GH_Component export = Solve("ggKarambaToISM", true, Assemble(import), true, ism);
             Assert.Empty(export.RuntimeMessages(GH_RuntimeMessageLevel.Error));
@@ -86,6 +87,15 @@ namespace ZenviNia.Tests
             string step = File.ReadAllText(ifc);
             Assert.Contains("FILE_SCHEMA(('IFC4'));", step);
             Assert.Equal(9, DatabaseIfc.ParseString(step).OfType<IfcStructuralCurveMember>().Count());
+            Assert.Matches("=IFCSTRUCTURALLOADCASE\\(.*\\.LOAD_CASE\\..*,\\(0\\.,0\\.,-1\\.\\)\\);", step);
+            RhinoApp.IsRunningHeadless = true;
+            TestHost.Output(() => menu.Items.OfType<System.Windows.Forms.ToolStripMenuItem>().First(x => x.Text == "Export to IFC2x3").PerformClick(), ifc + "\n");
+            RhinoApp.IsRunningHeadless = false;
+            step = File.ReadAllText(ifc);
+            Assert.DoesNotContain("LOADCASE(", step);
+            Assert.Matches("=IFCSTRUCTURALLOADGROUP\\(.*\\.LOAD_CASE\\.,.*,\\$\\);", step);
+            IfcStructuralLoadGroup group = DatabaseIfc.ParseString(step).OfType<IfcStructuralLoadGroup>().Single();
+            Assert.Equal(IfcLoadGroupTypeEnum.LOAD_CASE, group.PredefinedType);
         }
 
         /// <summary>Two beams with the same releases, a truss, two shells of one thickness, supports and a point load.</summary>
@@ -93,7 +103,7 @@ namespace ZenviNia.Tests
         {
             FemMaterial steel = new FemMaterial_Isotrop("", "S235", 21000, 8077, 8077, 78.5, 23.5, 0, FemMaterial.FlowHypothesis.Isotropic, 1.2e-5, Color.Empty);
             CroSec_I ipe = new CroSec_I("", "IPE300", "", Color.Empty, steel, 30, 15, 15, 1.07, 1.07, 0.71, 1.5, 0, 0);
-            CroSec_Circle chs = new CroSec_Circle("", "CHS100", "", Color.Empty, steel, 10, 0.5);
+            CroSec_Box shs = new CroSec_Box("", "SHS100", "", Color.Empty, steel, 10, 10, 10, 0.5, 0.5, 0.5, 0, -1);
             CroSec_Shell plate = new CroSec_Shell("", "Plate", "", Color.Empty, new List<CroSec_Shell_ElemData>() { new CroSec_Shell_ElemData(0.2, 0, steel) });
             List<Point3d> points = new List<Point3d>() { new Point3d(0, 0, 0), new Point3d(4, 0, 0), new Point3d(0, 0, 3), new Point3d(4, 0, 3) };
             BuilderBeam b1 = new BuilderBeam(0, 2) { id = "B1" }, b2 = new BuilderBeam(1, 3) { id = "B2" }, b3 = new BuilderBeam(2, 3) { id = "B3", bending_stiff = false };
@@ -105,13 +115,13 @@ namespace ZenviNia.Tests
                 m.AddFace(0, 1, 2);
             }
             BuilderShell s1 = new BuilderShell(m1) { id = "S1" }, s2 = new BuilderShell(m2) { id = "S2" };
-            ipe.AddElemId("B1"); ipe.AddElemId("B2"); chs.AddElemId("B3"); plate.AddElemId("S1"); plate.AddElemId("S2");
+            ipe.AddElemId("B1"); ipe.AddElemId("B2"); shs.AddElemId("B3"); plate.AddElemId("S1"); plate.AddElemId("S2");
             Joint joint = new Joint(new double?[] { null, null, null, null, 0, 0, null, null, null, null, null, null });
             joint.AddElemId("B1"); joint.AddElemId("B2");
             Plane3 xy = new Plane3(new Point3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0));
             List<Support> supports = new List<Support>() { new Support(0, new List<bool>() { true, true, true, true, true, true }, xy), new Support(1, new List<bool>() { true, true, true, false, false, false }, xy) };
             List<Load> loads = new List<Load>() { new PointLoad(3, new Vector3(10, 0, -5), new Vector3(0, 0, 0), "LC0", false), new GravityLoad(new Vector3(0, 0, -1), "LC0") };
-            return Karamba.Models.Model.Assemble(points, new List<BuilderElement>() { b1, b2, b3, s1, s2 }, supports, loads, new List<CroSec>() { ipe, chs, plate }, new List<FemMaterial>() { steel }, new List<Joint>() { joint }, 0.001);
+            return Karamba.Models.Model.Assemble(points, new List<BuilderElement>() { b1, b2, b3, s1, s2 }, supports, loads, new List<CroSec>() { ipe, shs, plate }, new List<FemMaterial>() { steel }, new List<Joint>() { joint }, 0.001);
         }
         /// <summary>The model written as IFC, read back from its STEP text as the import reads a file.</summary>
         static DatabaseIfc Write(GH_Model model, bool compliant)
@@ -127,6 +137,8 @@ namespace ZenviNia.Tests
             IfcIShapeProfileDef ipe = ifc.OfType<IfcIShapeProfileDef>().Single();
             Assert.Equal(0.3, ipe.OverallDepth, 9);
             Assert.Equal(10000, ifc.OfType<IfcStructuralLoadSingleForce>().Single().ForceX, 6);
+            IfcBoundaryNodeCondition pin = (IfcBoundaryNodeCondition)ifc.OfType<IfcStructuralCurveMember>().Single(x => x.PredefinedType == IfcStructuralCurveMemberTypeEnum.PIN_JOINED_MEMBER).ConnectedBy[0].AppliedCondition;
+            Assert.Equal(new[] { true, true, true, false }, new[] { pin.TranslationalStiffnessX.Rigid, pin.TranslationalStiffnessY.Rigid, pin.TranslationalStiffnessZ.Rigid, pin.RotationalStiffnessY.Rigid });
             ggKarambaModel back = ggKaramba.importKarambaIFC(ifc.OfType<IfcStructuralAnalysisModel>().Single());
             Assert.Equal(2, back.mSupports.Count);
             Assert.Equal(new[] { "6", "3" }, back.mSupports.Select(x => x.Value.Condition.Count(c => c).ToString()));
@@ -139,8 +151,9 @@ namespace ZenviNia.Tests
             Assert.Single(back.mElements.Select(x => x.Value).OfType<BuilderBeam>().Where(x => !x.bending_stiff));
             CroSec beam = back.mSections.Select(x => x.Value).Single(x => x.name == "IPE300");
             Assert.Equal(30, beam.getHeight(), 9);
-            Assert.Single(back.mSections.Select(x => x.Value).OfType<CroSec_Shell>());
-            Assert.Equal(2, back.mElements.Select(x => x.Value).OfType<BuilderShell>().Count());
+            Assert.Equal(0.5, ((CroSec_Box)back.mSections.Select(x => x.Value).Single(x => x.name == "SHS100")).w_thick, 9);
+            CroSec_Shell plate = back.mSections.Select(x => x.Value).OfType<CroSec_Shell>().Single();
+            Assert.Equal(2, back.mElements.Select(x => x.Value).OfType<BuilderShell>().Count(x => plate.ElemIds.Contains(x.id)));
         }
 
         [Fact]
@@ -153,6 +166,7 @@ namespace ZenviNia.Tests
                 DatabaseIfc ifc = Write(Frame(), false);
                 Assert.Equal(0.3048, ifc.ScaleSI, 9);
                 Assert.Equal(10, ifc.OfType<IfcStructuralLoadSingleForce>().Single().ForceX, 9);
+                Assert.Equal(14.5939029, ifc.OfType<IfcConversionBasedUnit>().Single(x => x.mName == "Slug").SIFactor, 6);
             }
             finally
             {

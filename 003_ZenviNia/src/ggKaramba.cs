@@ -370,7 +370,7 @@ namespace ZenviNia
                 if (crosec != null)
                     crosec.AddElemId(feId);
             }
-            BuilderShell el = new BuilderShell(mesh);
+            BuilderShell el = new BuilderShell(mesh) { id = feId };
             elements.Add(member.StepId, el);
             return el;
         }
@@ -457,9 +457,7 @@ namespace ZenviNia
                     // A hollow rectangle is a subclass of the rectangle, so it is found through
                     // the rectangle branch.
                     IfcRectangleHollowProfileDef rectHollowProfile = profile as IfcRectangleHollowProfileDef;
-                    // Wall thickness is passed without the factor applied, unlike the other
-                    // dimensions.
-                    double wallThickness = rectHollowProfile == null ? 0 : rectHollowProfile.WallThickness;
+                    double wallThickness = rectHollowProfile == null ? 0 : rectHollowProfile.WallThickness * factor;
                     // YDim is the height and XDim both flange widths; the fillet is scaled.
                     crosec = new CroSec_Box("", profile.Name, "", cl, material, rectProfile.YDim * factor, rectProfile.XDim * factor, rectProfile.XDim * factor, wallThickness, wallThickness, wallThickness, rectHollowProfile == null ? 0 : rectHollowProfile.OuterFilletRadius * factor, -1);
                 }
@@ -687,7 +685,7 @@ namespace ZenviNia
                     units.Add(sqft);
                     IfcConversionBasedUnit cuft = new IfcConversionBasedUnit(IfcUnitEnum.VOLUMEUNIT, "CubicFeet", new IfcMeasureWithUnit(new IfcVolumeMeasure(Units.FeetToMetre * Units.FeetToMetre * Units.FeetToMetre), ifc.Factory.SIVolume));
                     units.Add(cuft);
-                    IfcConversionBasedUnit slug = new IfcConversionBasedUnit(IfcUnitEnum.MASSUNIT, "Slug", new IfcMeasureWithUnit(new IfcMassMeasure(515.378818), new IfcSIUnit(ifc, IfcUnitEnum.MASSUNIT, IfcSIPrefix.KILO, IfcSIUnitName.GRAM)));
+                    IfcConversionBasedUnit slug = new IfcConversionBasedUnit(IfcUnitEnum.MASSUNIT, "Slug", new IfcMeasureWithUnit(new IfcMassMeasure(14.5939029), new IfcSIUnit(ifc, IfcUnitEnum.MASSUNIT, IfcSIPrefix.KILO, IfcSIUnitName.GRAM)));
                     units.Add(slug);
                     units.Add(new IfcDerivedUnit(new IfcDerivedUnitElement(slug, 1), new IfcDerivedUnitElement(cuft, -1), IfcDerivedUnitEnum.MASSDENSITYUNIT));
                     IfcSIUnit lb = new IfcSIUnit(ifc, IfcUnitEnum.FORCEUNIT, IfcSIPrefix.NONE, IfcSIUnitName.NEWTON);
@@ -1173,7 +1171,7 @@ namespace ZenviNia
                                 type = IfcStructuralCurveMemberTypeEnum.PIN_JOINED_MEMBER;
                                 // Trusses are written as pin-joined, with every rotation free at
                                 // both ends.
-                                att0.BoundaryCondition = att1.BoundaryCondition = ifc.Factory.FindOrCreateBoundaryNodeCondition(false, true, false, false, false, false, false);
+                                att0.BoundaryCondition = att1.BoundaryCondition = ifc.Factory.FindOrCreateBoundaryNodeCondition(false, true, true, true, false, false, false);
                             }
                             else if (element is Karamba.Elements.ModelSpring)
                             {

@@ -139,7 +139,7 @@ namespace ZenviNia.Ifc
 				int id = int.Parse(record.Substring(1, eq - 1).Trim(), ParserSTEP.NumberFormat);
 				string className = record.Substring(eq + 1, open - eq - 1).Trim().ToUpperInvariant();
 				Type type;
-				if (!types.TryGetValue(className, out type) && !types.TryGetValue("IFC" + className, out type))
+				if (!types.TryGetValue(className, out type))
 					continue;
 				BaseClassIfc obj = (BaseClassIfc)Activator.CreateInstance(type, true);
 				while (db.mEntities.Count <= id)

@@ -132,13 +132,13 @@ namespace ZenviNia.Ifc
 			{
 				IfcMaterial mat = new IfcMaterial(m, s.Name) { Category = "Steel" };
 				if (s.ElasticModulus.HasValue)
-					elasticmodulus = s.ElasticModulus.Value;
+					elasticmodulus = s.ElasticModulus.Value / scaleToM / scaleToM;
 				if (s.PoissonsRatio.HasValue)
 					poissonRatio = s.PoissonsRatio.Value;
 				if (s.ThermalExpansionCoefficient.HasValue)
 					thermalCoefficient = s.ThermalExpansionCoefficient.Value;
 				dictionaryMaterials[s.Id] = mat;
-				// Mechanical values are passed as read, without scaleToM.
+				// The API's N/mm² and kg/mm³ become Pa and kg/m³ through scaleToM.
 				mat.SetMechanical(0, elasticmodulus, 0, poissonRatio, thermalCoefficient, density, new List<int>());
 			}
 			IList<IIsmConcrete> ismConcrete = ism.GetConcretes();
@@ -146,13 +146,13 @@ namespace ZenviNia.Ifc
 			{
 				IfcMaterial mat = new IfcMaterial(m, c.Name) { Category = "Concrete" };
 				if (c.SpecifiedElasticModulus.HasValue)
-					elasticmodulus = c.SpecifiedElasticModulus.Value;
+					elasticmodulus = c.SpecifiedElasticModulus.Value / scaleToM / scaleToM;
 				if (c.PoissonsRatio.HasValue)
 					poissonRatio = c.PoissonsRatio.Value;
 				if (c.ThermalExpansionCoefficient.HasValue)
 					thermalCoefficient = c.ThermalExpansionCoefficient.Value;
 				if (c.UnitMass.HasValue)
-					density = c.UnitMass.Value;
+					density = c.UnitMass.Value / scaleToM / scaleToM / scaleToM;
 				dictionaryMaterials[c.Id] = mat;
 				mat.SetMechanical(0, elasticmodulus, 0, poissonRatio, thermalCoefficient, density, new List<int>());
 			}
@@ -451,11 +451,11 @@ namespace ZenviNia.Ifc
 									break;
 							}
 							// Area and YieldStress are read with .Value, which throws if the ISM
-							// value is null. Area is stored unscaled.
-							rBarType.CrossSectionArea = rMat.Area.Value;
+							// value is null. Area and stress are converted from mm² and N/mm².
+							rBarType.CrossSectionArea = rMat.Area.Value * scaleToM * scaleToM;
 							IfcMaterial mat = new IfcMaterial(m, rMat.Name);
 							Pset_MaterialSteel steel = new Pset_MaterialSteel(mat);
-							steel.YieldStress = rMat.YieldStress.Value;
+							steel.YieldStress = rMat.YieldStress.Value / scaleToM / scaleToM;
 							dictionaryRebarType.Add(rMat.ShortId, rBarType);
 							rBarType.MaterialSelect = mat;
 						}

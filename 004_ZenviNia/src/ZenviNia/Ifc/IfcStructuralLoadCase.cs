@@ -11,10 +11,9 @@ namespace ZenviNia.Ifc
     public partial class IfcStructuralLoadCase : IfcStructuralLoadGroup
     {
         /// <summary>
-        /// Before IFC4X3 the STEP class name is the type name upper-cased without its first three
-        /// characters, so "IfcStructuralLoadCase" is written as "STRUCTURALLOADCASE".
+        /// IFC2x3 has no load case entity, so it is written as the load group it extends.
         /// </summary>
-        public override string StepClassName { get { return Database.mRelease < ReleaseVersion.IFC4X3 ? GetType().Name.ToUpper().Substring(3) : base.StepClassName; } }
+        public override string StepClassName { get { return Database.mRelease < ReleaseVersion.IFC4 ? "IFCSTRUCTURALLOADGROUP" : base.StepClassName; } }
         internal Tuple<double, double, double> mSelfWeightCoefficients = null;
         internal int mID;
         public Tuple<double, double, double> SelfWeightCoefficients { get { return mSelfWeightCoefficients; } set { mSelfWeightCoefficients = value; } }
@@ -29,16 +28,18 @@ namespace ZenviNia.Ifc
         }
         protected override string BuildStringSTEP(ReleaseVersion release)
         {
-            // The self-weight attribute exists only from IFC4X3 on. Null coefficients write "*"
+            // The self-weight attribute exists only from IFC4 on. Null coefficients write "$"
             // instead of a three-value list, and this must stay in step with parse below.
-            return base.BuildStringSTEP(release) + (release < ReleaseVersion.IFC4X3 ? "" : 
-                (mSelfWeightCoefficients != null ? ",(" + ParserSTEP.DoubleToString(mSelfWeightCoefficients.Item1) + "," + ParserSTEP.DoubleToString(mSelfWeightCoefficients.Item2) + "," + ParserSTEP.DoubleToString(mSelfWeightCoefficients.Item3) + ")" : ",*"));
+            return base.BuildStringSTEP(release) + (release < ReleaseVersion.IFC4 ? "" : 
+                (mSelfWeightCoefficients != null ? ",(" + ParserSTEP.DoubleToString(mSelfWeightCoefficients.Item1) + "," + ParserSTEP.DoubleToString(mSelfWeightCoefficients.Item2) + "," + ParserSTEP.DoubleToString(mSelfWeightCoefficients.Item3) + ")" : ",$"));
         }
         internal override void parseSTEP(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
         {
             base.parseSTEP(str, ref pos, release, len, dictionary);
-            // One more field is always consumed after the base attributes. Only a bracketed list
-            // sets the coefficients; any other token leaves them null.
+            // From IFC4 on, one more field is consumed after the base attributes. Only a bracketed
+            // list sets the coefficients; any other token leaves them null.
+            if (release < ReleaseVersion.IFC4)
+                return;
             string attr1 = ParserSTEP.StripField(str, ref pos, len);
             if (attr1.StartsWith("("))
             {
@@ -117,7 +118,7 @@ namespace ZenviNia.Ifc
                 return Rhino.Geometry.Vector3d.Zero;
             }
             // A vector that fails IsValid clears the coefficients. The getter then returns Zero
-            // and the STEP output writes "*". Setting Vector3d.Zero stores (0,0,0) and writes an
+            // and the STEP output writes "$". Setting Vector3d.Zero stores (0,0,0) and writes an
             // explicit list.
             set { mSelfWeightCoefficients = value.IsValid ? new Tuple<double, double, double>(value.X, value.Y, value.Z) : null; }
         }

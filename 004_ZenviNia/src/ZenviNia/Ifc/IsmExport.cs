@@ -17,15 +17,16 @@ namespace ZenviNia.Ifc
 			double value = propertyValue(name);
 			return value == 0 ? (double?)null : value;
 		}
-		/// <summary>A concrete when the material's category says so, else a steel when it has an elastic modulus; others, as rebar grades, are not written.</summary>
+		/// <summary>A concrete when the material's category says so, else a steel when it has an elastic modulus; others, as rebar grades, are not written.
+		/// Pa and kg/m³ become the API's N/mm² and kg/mm³.</summary>
 		internal void fwq(IIsmApi ism, IIsmModel mdl)
 		{
 			if (string.Compare(Category, "Concrete", true) == 0)
-				mIsmMaterial = new IsmConcrete { Name = Name, SpecifiedElasticModulus = property("YoungModulus"), PoissonsRatio = property("PoissonRatio"), ThermalExpansionCoefficient = property("ThermalExpansionCoefficient"), UnitMass = property("MassDensity") };
+				mIsmMaterial = new IsmConcrete { Name = Name, SpecifiedElasticModulus = property("YoungModulus") / 1e6, PoissonsRatio = property("PoissonRatio"), ThermalExpansionCoefficient = property("ThermalExpansionCoefficient"), UnitMass = property("MassDensity") / 1e9 };
 			else if (property("YoungModulus") == null)
 				return;
 			else
-				mIsmMaterial = new IsmSteel { Name = Name, ElasticModulus = property("YoungModulus"), PoissonsRatio = property("PoissonRatio"), ThermalExpansionCoefficient = property("ThermalExpansionCoefficient") };
+				mIsmMaterial = new IsmSteel { Name = Name, ElasticModulus = property("YoungModulus") / 1e6, PoissonsRatio = property("PoissonRatio"), ThermalExpansionCoefficient = property("ThermalExpansionCoefficient") };
 			mdl.Add(mIsmMaterial);
 		}
 	}
