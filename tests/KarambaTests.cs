@@ -98,13 +98,15 @@ namespace ZenviNia.Tests
             Assert.Equal(IfcLoadGroupTypeEnum.LOAD_CASE, group.PredefinedType);
         }
 
-        /// <summary>Two beams with the same releases, a truss, two shells of one thickness, supports and a point load.</summary>
+        /// <summary>Two beams with the same releases, a truss, two shells of one thickness in two materials, supports and a point load.</summary>
         static GH_Model Frame()
         {
             FemMaterial steel = new FemMaterial_Isotrop("", "S235", 21000, 8077, 8077, 78.5, 23.5, 0, FemMaterial.FlowHypothesis.Isotropic, 1.2e-5, Color.Empty);
             CroSec_I ipe = new CroSec_I("", "IPE300", "", Color.Empty, steel, 30, 15, 15, 1.07, 1.07, 0.71, 1.5, 0, 0);
             CroSec_Box shs = new CroSec_Box("", "SHS100", "", Color.Empty, steel, 10, 10, 10, 0.5, 0.5, 0.5, 0, -1);
+            FemMaterial concrete = new FemMaterial_Isotrop("", "C25", 3000, 1250, 1250, 25, 1.5, 0, FemMaterial.FlowHypothesis.Isotropic, 1e-5, Color.Empty);
             CroSec_Shell plate = new CroSec_Shell("", "Plate", "", Color.Empty, new List<CroSec_Shell_ElemData>() { new CroSec_Shell_ElemData(0.2, 0, steel) });
+            CroSec_Shell slab = new CroSec_Shell("", "Plate", "", Color.Empty, new List<CroSec_Shell_ElemData>() { new CroSec_Shell_ElemData(0.2, 0, concrete) });
             List<Point3d> points = new List<Point3d>() { new Point3d(0, 0, 0), new Point3d(4, 0, 0), new Point3d(0, 0, 3), new Point3d(4, 0, 3) };
             BuilderBeam b1 = new BuilderBeam(0, 2) { id = "B1" }, b2 = new BuilderBeam(1, 3) { id = "B2" }, b3 = new BuilderBeam(2, 3) { id = "B3", bending_stiff = false };
             Mesh3 m1 = new Mesh3(), m2 = new Mesh3();
@@ -115,13 +117,13 @@ namespace ZenviNia.Tests
                 m.AddFace(0, 1, 2);
             }
             BuilderShell s1 = new BuilderShell(m1) { id = "S1" }, s2 = new BuilderShell(m2) { id = "S2" };
-            ipe.AddElemId("B1"); ipe.AddElemId("B2"); shs.AddElemId("B3"); plate.AddElemId("S1"); plate.AddElemId("S2");
+            ipe.AddElemId("B1"); ipe.AddElemId("B2"); shs.AddElemId("B3"); plate.AddElemId("S1"); slab.AddElemId("S2");
             Joint joint = new Joint(new double?[] { null, null, null, null, 0, 0, null, null, null, null, null, null });
             joint.AddElemId("B1"); joint.AddElemId("B2");
             Plane3 xy = new Plane3(new Point3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0));
             List<Support> supports = new List<Support>() { new Support(0, new List<bool>() { true, true, true, true, true, true }, xy), new Support(1, new List<bool>() { true, true, true, false, false, false }, xy) };
             List<Load> loads = new List<Load>() { new PointLoad(3, new Vector3(10, 0, -5), new Vector3(0, 0, 0), "LC0", false), new GravityLoad(new Vector3(0, 0, -1), "LC0") };
-            return Karamba.Models.Model.Assemble(points, new List<BuilderElement>() { b1, b2, b3, s1, s2 }, supports, loads, new List<CroSec>() { ipe, shs, plate }, new List<FemMaterial>() { steel }, new List<Joint>() { joint }, 0.001);
+            return Karamba.Models.Model.Assemble(points, new List<BuilderElement>() { b1, b2, b3, s1, s2 }, supports, loads, new List<CroSec>() { ipe, shs, plate, slab }, new List<FemMaterial>() { steel, concrete }, new List<Joint>() { joint }, 0.001);
         }
         /// <summary>The model written as IFC, read back from its STEP text as the import reads a file.</summary>
         static DatabaseIfc Write(GH_Model model, bool compliant)
@@ -152,8 +154,9 @@ namespace ZenviNia.Tests
             CroSec beam = back.mSections.Select(x => x.Value).Single(x => x.name == "IPE300");
             Assert.Equal(30, beam.getHeight(), 9);
             Assert.Equal(0.5, ((CroSec_Box)back.mSections.Select(x => x.Value).Single(x => x.name == "SHS100")).w_thick, 9);
-            CroSec_Shell plate = back.mSections.Select(x => x.Value).OfType<CroSec_Shell>().Single();
-            Assert.Equal(2, back.mElements.Select(x => x.Value).OfType<BuilderShell>().Count(x => plate.ElemIds.Contains(x.id)));
+            List<CroSec_Shell> plates = back.mSections.Select(x => x.Value).OfType<CroSec_Shell>().ToList();
+            Assert.Equal(new[] { "C25", "S235" }, plates.Select(x => x.material.name).OrderBy(x => x));
+            Assert.All(plates, p => Assert.Single(back.mElements.Select(x => x.Value).OfType<BuilderShell>(), x => p.ElemIds.Contains(x.id)));
         }
 
         [Fact]
@@ -167,6 +170,11 @@ namespace ZenviNia.Tests
                 Assert.Equal(0.3048, ifc.ScaleSI, 9);
                 Assert.Equal(10, ifc.OfType<IfcStructuralLoadSingleForce>().Single().ForceX, 9);
                 Assert.Equal(14.5939029, ifc.OfType<IfcConversionBasedUnit>().Single(x => x.mName == "Slug").SIFactor, 6);
+                // Read back from feet: the shells lie on the nodes, with their thickness in metres.
+                ggKarambaModel back = ggKaramba.importKarambaIFC(Write(Frame(), true).OfType<IfcStructuralAnalysisModel>().Single());
+                foreach (BuilderShell shell in back.mElements.Select(x => x.Value).OfType<BuilderShell>())
+                    Assert.All(shell.mesh.Vertices, v => Assert.Contains(back.mPoints, p => p.DistanceTo(new Point3d(v.X, v.Y, v.Z)) < 1e-9));
+                Assert.All(back.mSections.Select(x => x.Value).OfType<CroSec_Shell>(), x => Assert.Equal(0.2 * 0.3048, x.getHeight(), 9));
             }
             finally
             {

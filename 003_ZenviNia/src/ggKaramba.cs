@@ -100,8 +100,8 @@ namespace ZenviNia
         {
             if (sam != null)
             {
-                // Factor from file length units to metres; it scales node coordinates and beam
-                // profile dimensions.
+                // Factor from file length units to metres; it scales node coordinates, shell
+                // meshes and thicknesses, and beam profile dimensions.
                 double scale = sam.Database.ScaleSI;
 
                 // Keyed by the IFC STEP id of the point connection. Node.ind is the insertion
@@ -312,7 +312,7 @@ namespace ZenviNia
             int id = member.ID;
             // Same fallback numbering as beams, with prefix "S".
             string feId = "S" + (id == 0 ? elements.Count + 1 : id).ToString();
-            double th = member.Thickness;
+            double th = member.Thickness * scale;
             var material = member.MaterialSelect as IfcMaterial;
             List<IfcFace> faces = member.Representation.Extract<IfcFace>();
             Mesh3 mesh = new Mesh3();
@@ -331,7 +331,7 @@ namespace ZenviNia
                         // copy of each corner.
                         int start = mesh.Vertices.Count;
                         foreach (var v in pts)
-                            mesh.AddVertex(v.X, v.Y, v.Z);
+                            mesh.AddVertex(v.X * scale, v.Y * scale, v.Z * scale);
                         if (pts.Count == 4)
                         {
                             mesh.AddFace(start, start + 1, start + 2);
@@ -351,13 +351,14 @@ namespace ZenviNia
             meshReps.Add(member.StepId, mesh);
             // Thickness at or below the database tolerance gets no cross-section, and the shell
             // keeps Karamba's default.
-            if (th > member.Database.Tolerance)
+            if (member.Thickness > member.Database.Tolerance)
             {
-                // Shell cross-sections are shared by thickness text. For example, 0.2 gives
-                // "Th0.2", even when the materials differ.
+                // Shell cross-sections are shared by thickness text and material. For example,
+                // 0.2 gives "Th0.2", kept apart for each material.
                 string crosecName = "Th" + th.ToString();
+                string crosecKey = crosecName + (material == null ? "" : " " + material.Name);
                 Karamba.CrossSections.CroSec crosec = null;
-                if (!crossSections.TryGetValue(crosecName, out crosec))
+                if (!crossSections.TryGetValue(crosecKey, out crosec))
                 {
                     List<CroSec_Shell_ElemData> layers = new List<CroSec_Shell_ElemData>();
                     FemMaterial msm = createOrFind(material, femMaterials);
@@ -365,7 +366,7 @@ namespace ZenviNia
                         layers.Add(new CroSec_Shell_ElemData(th, 0, msm));
                     crosec = new CroSec_Shell("", crosecName, "", System.Drawing.Color.Empty, layers);
                     if (crosec != null)
-                        crossSections.Add(crosecName, crosec);
+                        crossSections.Add(crosecKey, crosec);
                 }
                 if (crosec != null)
                     crosec.AddElemId(feId);
