@@ -49,6 +49,8 @@ namespace ZenviNia.Tests
             Assert.False(TestHost.Run("-ggImportISM", out output, "\n"));
             Assert.Contains("Cannot read missing.ism.dgn", output);
             Assert.False(TestHost.Run("-ggImportISM", out output, "Input=File\n\n"));
+            System.Windows.Forms.Clipboard.SetText(ConvertToIfcTests.Sample);
+            Assert.False(TestHost.Run("-ggImportISM", out output, ""));
             Assert.Equal(0, RhinoDoc.ActiveDoc.Objects.Count);
             Assert.Null(GGRhinoUtil.Instance.mDatabase);
         }

@@ -63,8 +63,8 @@ namespace ZenviNia
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
         {
             // The Input option toggles between Clipboard (true) and File (false); the loop keeps
-            // prompting while options are clicked and stops on any other result, such as Enter or
-            // cancel.
+            // prompting while options are clicked and stops on any other result. Enter goes on to
+            // the import, and cancel ends the command.
             Rhino.Input.Custom.GetOption gos = new Rhino.Input.Custom.GetOption();
             Rhino.Input.Custom.OptionToggle clipboard = new Rhino.Input.Custom.OptionToggle(true, "Clipboard", "File");
             gos.AddOptionToggle("Input", ref clipboard);
@@ -73,6 +73,8 @@ namespace ZenviNia
             {
                 gr = gos.Get();
             }
+            if (gr == Rhino.Input.GetResult.Cancel)
+                return Result.Cancel;
             // The filename is passed empty here; openModel picks the source from the toggle value.
             if (!GGRhinoUtil.Instance.openModel(doc, "", clipboard.CurrentValue, mode == RunMode.Interactive))
                 return Result.Failure;
