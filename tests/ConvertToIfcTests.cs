@@ -74,6 +74,13 @@ namespace ZenviNia.Tests
             Assert.Null(Member(Element(db, "T1")));
             Assert.NotNull(Member(Element(db, "BR1")));
             Assert.Equal(3.5, db.OfType<IfcBuildingStorey>().Max(x => x.Elevation));
+
+            // A concrete with no Poisson's ratio takes none from the steel before it; a "#5" bar is 5/8 in.
+            string edited = Path.GetTempFileName();
+            File.WriteAllText(edited, File.ReadAllText(Sample).Replace("\"poissonsRatio\": 0.2, ", "").Replace("\"name\": \"B12\"", "\"name\": \"#5\""));
+            db = IfcProject.LoadFromIsmRepository(edited).Database;
+            Assert.Equal(0, db.OfType<IfcMaterial>().Single(x => x.Name == "C30").convert().ν);
+            Assert.Equal(0.015875, db.OfType<IfcReinforcingBarType>().Single().NominalDiameter, 9);
         }
     }
 }

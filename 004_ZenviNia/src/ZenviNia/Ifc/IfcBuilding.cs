@@ -87,8 +87,8 @@ namespace ZenviNia.Ifc
 			// Reads by position and must follow the order written in BuildStringSTEP.
 			mElevationOfRefHeight = ParserSTEP.StripDouble(str, ref pos, len);
 			mElevationOfTerrain = ParserSTEP.StripDouble(str, ref pos, len);
-			// The dictionary indexer throws if the linked id is not already present, so the
-			// address entity must be parsed before this building.
+			// An unset address is link 0, which the reader maps to null; every instance is made
+			// before any is parsed, so the address may come after this building.
 			mBuildingAddress = dictionary[ParserSTEP.StripLink(str, ref pos, len)] as IfcPostalAddress;
 		}
 		#endregion
@@ -115,22 +115,22 @@ namespace ZenviNia.Ifc
 			Dictionary<string, IfcBuildingStorey> buildingStoreys = new Dictionary<string, IfcBuildingStorey>();
 			foreach (IIsmStory ismStory in stories)
 			{
-				// Guid.Parse throws if a story id is not a GUID. A missing elevation is taken as
+				// A story id that is not a GUID gets a new GUID. A missing elevation is taken as
 				// 0, and 3000 with scaleToM 0.001 gives 3.0.
-				IfcBuildingStorey story = new IfcBuildingStorey(this, ismStory.Name, (ismStory.ReferenceElevation.HasValue ? ismStory.ReferenceElevation.Value : 0) * scaleToM) { Guid = Guid.Parse(ismStory.Id) };
+				IfcBuildingStorey story = new IfcBuildingStorey(this, ismStory.Name, (ismStory.ReferenceElevation.HasValue ? ismStory.ReferenceElevation.Value : 0) * scaleToM) { Guid = Guid.TryParse(ismStory.Id, out Guid storyGuid) ? storyGuid : Guid.NewGuid() };
 				// Keyed by ISM story id so members can be placed on their storey. A repeated id
 				// keeps the later storey.
 				buildingStoreys[ismStory.Id] = story;
 			}
 			IList<IIsmSteel> ismSteels = ism.GetSteels();
 			Dictionary<string, IfcMaterial> dictionaryMaterials = new Dictionary<string, IfcMaterial>();
-			// These four values are declared outside both loops, so a steel or concrete that lacks
-			// a property gets the value from the previously processed material. Steels never set
-			// density, so every steel gets 0.
+			// These four values are reset for each material, so a property that a material lacks
+			// is 0. Steels never set density, so every steel gets 0.
 			double elasticmodulus = 0, poissonRatio = 0, thermalCoefficient = 0, density = 0;
 			foreach (IIsmSteel s in ismSteels)
 			{
 				IfcMaterial mat = new IfcMaterial(m, s.Name) { Category = "Steel" };
+				elasticmodulus = poissonRatio = thermalCoefficient = density = 0;
 				if (s.ElasticModulus.HasValue)
 					elasticmodulus = s.ElasticModulus.Value / scaleToM / scaleToM;
 				if (s.PoissonsRatio.HasValue)
@@ -145,6 +145,7 @@ namespace ZenviNia.Ifc
 			foreach (IIsmConcrete c in ismConcrete)
 			{
 				IfcMaterial mat = new IfcMaterial(m, c.Name) { Category = "Concrete" };
+				elasticmodulus = poissonRatio = thermalCoefficient = density = 0;
 				if (c.SpecifiedElasticModulus.HasValue)
 					elasticmodulus = c.SpecifiedElasticModulus.Value / scaleToM / scaleToM;
 				if (c.PoissonsRatio.HasValue)
@@ -334,6 +335,9 @@ namespace ZenviNia.Ifc
 			{
 				IsmSurfaceMemberUse? sm = bm.Use;
 				IfcMaterial material = dictionaryMaterials.ContainsKey(((IIsmSurfaceMemberRegion)bm).Material.Id) ? dictionaryMaterials[((IIsmSurfaceMemberRegion)bm).Material.Id] : null;
+				// A material that is neither an imported steel nor concrete is kept by its name.
+				if (material == null)
+					material = dictionaryMaterials[((IIsmSurfaceMemberRegion)bm).Material.Id] = new IfcMaterial(m, ((IIsmSurfaceMemberRegion)bm).Material.Name);
 				IfcBuiltElement element = null;
 				Curve? outline = IfcCurve.extractCurve(((IIsmSurfaceMemberRegion)bm).GetPlanarBoundary(), scaleToM);
 				IIsmSurface3D surface = ((IIsmSurfaceMemberRegion)bm).Location.Surface;
@@ -431,14 +435,14 @@ namespace ZenviNia.Ifc
 						if (!dictionaryRebarType.TryGetValue(rMat.ShortId, out rBarType))
 						{
 							// Uses the scaled diameter unless the name is "#" followed by an
-							// integer, in which case that integer is used unscaled. For example,
-							// "#5" gives 5.
+							// integer, the bar size in eighths of an inch. For example, "#5"
+							// gives 5/8 in, 0.015875 m.
 							double radius = rMat.Diameter.Value * scaleToM;
 							if (rMat.Name.StartsWith("#"))
 							{
 								int diamFraction = 0;
 								if (int.TryParse(rMat.Name.Substring(1), out diamFraction))
-									radius = diamFraction;
+									radius = diamFraction * 0.0254 / 8;
 							}
 							rBarType = new IfcReinforcingBarType(m, rMat.Name, IfcReinforcingBarTypeEnum.NOTDEFINED, radius);
 							switch(rMat.Surface)
@@ -631,7 +635,7 @@ namespace ZenviNia.Ifc
 				if (string.Compare(lastStorey.Name, shortName, true) == 0)
 					return lastStorey;
 			}
-			lastStorey = new IfcBuildingStorey(this, name, 0);
+			lastStorey = new IfcBuildingStorey(this, shortName, 0);
 			return lastStorey;
 		}
 
