@@ -20,7 +20,7 @@ internal class BrepContourMesh : ZenviNia.Structure.StructObj
 	{
 		CutPlane = basePlane ;
 		SourceBrep = brep.DuplicateBrep();
-		brep.Transform(Transform.ChangeBasis(Plane.WorldXY, basePlane));
+		SourceBrep.Transform(Transform.ChangeBasis(Plane.WorldXY, basePlane));
 		Mesh[] meshes = Mesh.CreateFromBrep(SourceBrep, MeshingParameters.Coarse);
 		BoundingBox bb = SourceBrep.GetBoundingBox(false) ;
 		double max = bb.Max.Z ;
@@ -30,7 +30,7 @@ internal class BrepContourMesh : ZenviNia.Structure.StructObj
 			for (int i = 0; i < meshes.Length; i++)
 				ContourMesh.Append(meshes[i]);
 			for (int i = 0; i < ContourMesh.Vertices.Count; i++)
-				ContourMesh.VertexColors.Add(ZenviNia.ggBasic.contourColour((max - ContourMesh.Vertices[i].Z) / diff)) ;
+				ContourMesh.VertexColors.Add(ZenviNia.ggBasic.contourColour(diff > 0 ? (max - ContourMesh.Vertices[i].Z) / diff : 0)) ;
 		}
 
 		ContourMesh.Transform(Transform.ChangeBasis(basePlane, Plane.WorldXY));

@@ -32,9 +32,9 @@ internal class StructLoad2DDistributed : StructLoad
         if (string.Compare(FieldKeywords.removeDoubleDotPrefix(words[0]), EmbeddedResourceLoader.GetResourceString(19470), true) != 0)
             return load;
         DIRECTION2d dir;
-        // The named form is recognised by words[4] parsing as a direction, not by count. A name
-        // that parses as a direction would confuse the forms.
-        if (Enum.TryParse(words[4], out dir))
+        // The named form is recognised by words[4] being a direction's name, not by count, so a
+        // load value never reads as one. A name that is a direction would confuse the forms.
+        if (Enum.IsDefined(typeof(DIRECTION2d), words[4]) && Enum.TryParse(words[4], out dir))
         {
             load = new StructLoad2DDistributed(words[2], int.Parse(words[3]), dir, double.Parse(words[5], valleBex.ni)) { m_type = FieldKeywords.getKeyword(words[0]), Name = words[1] };
             if (words.Count > 6)

@@ -104,9 +104,8 @@ internal class StructLoadBeamLinearVarying : StructLoadDist
             if (!momentStart.IsZero)
                 forceActionStart.LinearMoment = momentStart;
 
-            // Magnitudes are compared, not directions, so equal start and end lengths reuse one
-            // entity even for opposite signs. For example, 5 and -5 would share the start entity.
-            if (Math.Abs(forceStart.Length - forceEnd.Length) < 1e-9 && Math.Abs(momentStart.Length - momentEnd.Length) < 1e-9)
+            // Equal start and end vectors reuse one entity; 5 and -5 get one each.
+            if ((forceStart - forceEnd).Length < 1e-9 && (momentStart - momentEnd).Length < 1e-9)
                 forceActionEnd = forceActionStart;
             else
             {
@@ -127,12 +126,12 @@ internal class StructLoadBeamLinearVarying : StructLoadDist
             {
                 IfcStructuralLoadConfiguration internalConfig = loadConfig;
                 ZenviNia.Structure.Elements.StructElem elem = ModelRegistry.CurrentModel.m_elems[ids[iRef]];
-                // If only one position is negative, the other is negated too. For example, start 2
-                // and end -0.5 on a 10 m member give -20 and 5.
+                // A negative position is a fraction of the member's length; a positive one stays as
+                // it is. For example, start 2 and end -0.5 on a 10 m member give 2 and 5.
                 if (StartValue < 0 || EndValue < 0)
                 {
                     Rhino.Geometry.Line line = elem.GetLine();
-                    internalConfig = new IfcStructuralLoadConfiguration(forceActionStart, -StartValue * line.Length, forceActionEnd, -EndValue * line.Length);
+                    internalConfig = new IfcStructuralLoadConfiguration(forceActionStart, StartValue < 0 ? -StartValue * line.Length : StartValue, forceActionEnd, EndValue < 0 ? -EndValue * line.Length : EndValue);
                 }
                 // Unlike the point load, non-curve elements are not skipped and pass a null
                 // member. The actions list is never returned or stored.

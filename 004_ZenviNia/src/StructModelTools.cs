@@ -179,7 +179,7 @@ internal static class StructModelTools
             GetObject getObjects = new GetObject();
             getObjects.SetCommandPrompt(prompt);
             getObjects.GeometryFilter = ObjectType.Curve;
-            getObjects.Get();
+            getObjects.GetMultiple(1, 0);
             if (getObjects.CommandResult() != Result.Success)
                 return null;
 
@@ -191,8 +191,8 @@ internal static class StructModelTools
                     continue;
                 StructElem element = StructElem.Parse(userText, model);
                 // In selection mode only elements passing ddd() are taken. Their end nodes are
-                // made from the curve's start and end points, and a node already added keeps its
-                // first position.
+                // made from the curve's start and end points, converted from CAD units, and a node
+                // already added keeps its first position.
                 if (element == null || !element.ddd())
                     continue;
                 element.Guid = obj.Id;
@@ -200,10 +200,10 @@ internal static class StructModelTools
                 Curve curve = obj.Geometry as Curve;
                 int nodeId = element.dga[0];
                 if (imported.bva.byv[nodeId] == null)
-                    imported.bva.caj(new StructNode(nodeId, curve.PointAtStart));
+                    imported.bva.caj(new StructNode(nodeId, curve.PointAtStart * Plugin.mScaleFromCAD));
                 nodeId = element.dga[1];
                 if (imported.bva.byv[nodeId] == null)
-                    imported.bva.caj(new StructNode(nodeId, curve.PointAtEnd));
+                    imported.bva.caj(new StructNode(nodeId, curve.PointAtEnd * Plugin.mScaleFromCAD));
             }
         }
         else
@@ -494,8 +494,7 @@ internal static class StructModelTools
 
             if (element.ddd())
             {
-                Curve curve = element.pwj;
-                // pwj is transformed in place.
+                Curve curve = element.pwj.DuplicateCurve();
                 curve.Transform(Plugin.mXformToCAD);
                 Plane plane = element.OrientationPlane();
                 plane.Transform(Plugin.mXformToCAD);
@@ -556,7 +555,7 @@ internal static class StructModelTools
                 // length and then changing to the member plane fits it to the curve.
                 Transform stretch = Transform.Scale(Plane.WorldXY, length, 1d, 1d);
                 Transform orient = Transform.ChangeBasis(element.dds(curve.PointAtStart, curve.PointAtEnd, orientationPoint), Plane.WorldXY);
-                return doc.Objects.AddInstanceObject(definition.Index, orient * stretch);
+                return doc.Objects.AddInstanceObject(definition.Index, orient * stretch, blockAttributes);
             }
         }
 

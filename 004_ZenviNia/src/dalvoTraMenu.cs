@@ -46,7 +46,8 @@ class SelectionSet
 		return ans;
 	}
 	/// <summary>
-	/// A case name equal to LastName (compared case-sensitively) reuses the group at SelectedIndex.
+	/// A case name equal to LastName (compared case-sensitively) reuses the group at SelectedIndex,
+	/// when one is selected.
 	/// Any other name is looked up case-insensitively, and a group with path "Load_" plus the name
 	/// is created if none exists. This always returns true.
 	/// </summary>
@@ -55,7 +56,7 @@ class SelectionSet
 		NamedGroup g = null;
 		if(SelectedIndex > -1)
 			g = Groups[SelectedIndex];
-		if(string.Compare(LastName, caseStr) != 0)
+		if(g == null || string.Compare(LastName, caseStr) != 0)
 		{
 			g = FindGroup(caseStr);
 			if(g == null)

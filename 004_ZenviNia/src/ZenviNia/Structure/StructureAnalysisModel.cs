@@ -528,9 +528,9 @@ namespace ZenviNia.Structure
                         // distance test. Whether that changes the element depends on whether
                         // AxisCurve returns a copy.
                         c.Transform(ZenviNia.GGRhino.GGRhino.mXformToCAD);
-                        if (c.PointAtEnd.DistanceTo(pt) < docOptions.dNodeTol)
+                        if (c.PointAtStart.DistanceTo(pt) < docOptions.dNodeTol)
                         {
-                            Vector3d tan = c.TangentAtEnd;
+                            Vector3d tan = c.TangentAtStart;
                             tan.Unitize();
                             Vector3d temp = tan - v;
                             if (temp.IsTiny(tol))
@@ -1530,8 +1530,8 @@ namespace ZenviNia.Structure
             if (options.GenerateStructureAnalysis)
             {
                 // Load cases are converted before loads because each load needs its case's IFC
-                // object. A load whose case is missing or failed to convert is dropped, and
-                // exceptions from a single load are ignored.
+                // object. A load whose case is missing or failed to convert is dropped, and a
+                // load that throws is reported and dropped.
                 last = structureObjects.structLoadCases.Last + 1;
                 for (int i = 1; i < last; i++)
                 {
@@ -1551,7 +1551,7 @@ namespace ZenviNia.Structure
                         if (loadCase != null && loadCase.IfcLoadCase != null)
                             load.AddToIfcModel(analysisModel, loadCase.IfcLoadCase);
                     }
-                    catch (Exception) { }
+                    catch (Exception e) { ggBasic.printMessage(e.Message); }
                 }
                 last = structureObjects.structLoadCombinations.Last + 1;
                 for (int i = 1; i < last; i++)

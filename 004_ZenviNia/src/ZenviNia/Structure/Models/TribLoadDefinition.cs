@@ -39,6 +39,8 @@ namespace ZenviNia.Structure.Models
         public TribLoadByBrep(Brep brep, Plane sRef, Plane lRef)
         {
             mBrep = brep;
+            mSReference = sRef;
+            mLReference = lRef;
         }
         /// <summary>
         /// Maps the point into the load plane, runs a unit line along that plane's Z axis into the

@@ -22,7 +22,7 @@ namespace ZenviNia.Structure.Results
         {
             // Two records are built, start end first and then end, each repeating the tag, element
             // id and load case.
-            return "BeamDisplacement, " + mID.ToString() + ", " + mCase.ToString() + ", " + StartDisplacement.X.ToString(ggBasic.ni) + ", " + StartDisplacement.Y.ToString(ggBasic.ni) + ", " + StartDisplacement.Z.ToString(ggBasic.ni) +
+            return "BeamDisplacement, " + mID.ToString() + ", " + mCase.ToString() + ", " + StartDisplacement.X.ToString(ggBasic.ni) + ", " + StartDisplacement.Y.ToString(ggBasic.ni) + ", " + StartDisplacement.Z.ToString(ggBasic.ni) + "\r\n" +
                 "BeamDisplacement, " + mID.ToString() + ", " + mCase.ToString() + ", " + EndDisplacement.X.ToString(ggBasic.ni) + ", " + EndDisplacement.Y.ToString(ggBasic.ni) + ", " + EndDisplacement.Z.ToString(ggBasic.ni);
         }
     }

@@ -23,7 +23,7 @@ namespace ZenviNia.Structure.Results
         {
             // Two records are built, start end first and then end, each repeating the tag, element
             // id and load case.
-            return "BeamRotation, " + mID.ToString() + ", " + mCase.ToString() + ", " + StartRotation.X.ToString(ggBasic.ni) + ", " + StartRotation.Y.ToString(ggBasic.ni) + ", " + StartRotation.Z.ToString(ggBasic.ni) +
+            return "BeamRotation, " + mID.ToString() + ", " + mCase.ToString() + ", " + StartRotation.X.ToString(ggBasic.ni) + ", " + StartRotation.Y.ToString(ggBasic.ni) + ", " + StartRotation.Z.ToString(ggBasic.ni) + "\r\n" +
                 "BeamRotation, " + mID.ToString() + ", " + mCase.ToString() + ", " + EndRotation.X.ToString(ggBasic.ni) + ", " + EndRotation.Y.ToString(ggBasic.ni) + ", " + EndRotation.Z.ToString(ggBasic.ni);
         }
     }

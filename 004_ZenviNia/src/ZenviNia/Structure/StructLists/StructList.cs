@@ -228,8 +228,8 @@ namespace ZenviNia.Structure.StructLists
                 return EmbeddedResourceLoader.GetResourceString(22119);
             string[] tokens = SplitTokens(definition);
             // Only the first token is checked for this keyword; anywhere else it goes through
-            // ExpandTokens like any other token.
-            if (string.Compare(EmbeddedResourceLoader.GetResourceString(22127), tokens[0], true) == 0)
+            // ExpandTokens like any other token. A definition of spaces alone has no tokens.
+            if (tokens.Length > 0 && string.Compare(EmbeddedResourceLoader.GetResourceString(22127), tokens[0], true) == 0)
                 expandedDefinition += EmbeddedResourceLoader.GetResourceString(22131);
             expandedDefinition += ExpandTokens(tokens, true, lists);
             return expandedDefinition;
@@ -391,13 +391,12 @@ namespace ZenviNia.Structure.StructLists
                     // Range form: a reference, the range keyword, an end reference, then
                     // optionally the step keyword and a step count. skip moves i past the tokens
                     // used here.
-                    if (i + 2 <= last && string.Compare(tokens[i + 1], EmbeddedResourceLoader.GetResourceString(23126), true) == 0)
+                    if (i + 2 <= last && string.Compare(tokens[i + 1], EmbeddedResourceLoader.GetResourceString(23126), true) == 0 && ParseCellReference(tokens[i + 2]) != null)
                     {
                         if (i + 4 <= last && string.Compare(tokens[i + 3], EmbeddedResourceLoader.GetResourceString(23134), true) == 0)
                         {
                             // The step comes from the text as it stands. A step of 0 writes only
-                            // the start reference, and a negative step would keep the loop below
-                            // from ending.
+                            // the start reference, and a negative step counts down to the end.
                             step = int.Parse(tokens[i + 4]);
                             skip += 2;
                         }
@@ -407,14 +406,19 @@ namespace ZenviNia.Structure.StructLists
                     i += skip;
                     // References with this prefix are ids of other lists. They are expanded
                     // recursively and wrapped in brackets, not copied as ids.
-                    if (expandLists && string.Compare(reference.prefix, EmbeddedResourceLoader.GetResourceString(8325), true) == 0)
+                    // Without the lists they are copied as ids, and an unknown id adds nothing.
+                    if (expandLists && lists != null && string.Compare(reference.prefix, EmbeddedResourceLoader.GetResourceString(8325), true) == 0)
                     {
                         if (step == 0)
-                            result = result + EmbeddedResourceLoader.GetResourceString(23105) + lists[reference.index].ExpandDefinition(lists) + EmbeddedResourceLoader.GetResourceString(23113);
+                        {
+                            if (lists[reference.index] != null)
+                                result = result + EmbeddedResourceLoader.GetResourceString(23105) + lists[reference.index].ExpandDefinition(lists) + EmbeddedResourceLoader.GetResourceString(23113);
+                        }
                         else
                         {
-                            for (int id = reference.index; id <= end; id += step)
-                                result = result + EmbeddedResourceLoader.GetResourceString(23105) + lists[id].ExpandDefinition(lists) + EmbeddedResourceLoader.GetResourceString(23113);
+                            for (int id = reference.index; step > 0 ? id <= end : id >= end; id += step)
+                                if (lists[id] != null)
+                                    result = result + EmbeddedResourceLoader.GetResourceString(23105) + lists[id].ExpandDefinition(lists) + EmbeddedResourceLoader.GetResourceString(23113);
                         }
                     }
                     else
@@ -423,7 +427,7 @@ namespace ZenviNia.Structure.StructLists
                             result = result + EmbeddedResourceLoader.GetResourceString(23769) + reference.prefix + reference.index.ToString();
                         else
                         {
-                            for (int id = reference.index; id <= end; id += step)
+                            for (int id = reference.index; step > 0 ? id <= end : id >= end; id += step)
                                 result = result + EmbeddedResourceLoader.GetResourceString(23769) + reference.prefix + id.ToString();
                         }
                         // A group opened earlier is closed after the first reference that follows
@@ -769,7 +773,7 @@ namespace ZenviNia.Structure.StructLists
                     // The tokens before the operator go to this selector. The loop then takes in
                     // each operator that follows and its operand.
                     AddFilters(tokens, start, i - 1, model);
-                    while (string.Compare(EmbeddedResourceLoader.GetResourceString(19077), tokens[i], true) == 0)
+                    while (i <= end && string.Compare(EmbeddedResourceLoader.GetResourceString(19077), tokens[i], true) == 0)
                     {
                         if (i + 1 < count && tokens[i + 1] == EmbeddedResourceLoader.GetResourceString(19090))
                         {
@@ -783,8 +787,12 @@ namespace ZenviNia.Structure.StructLists
                         }
                         i++;
                         AddNegatedFilters(tokens, i, i, model);
+                        i++;
                     }
+                    // The chained selector takes what follows the negated operand, with any later
+                    // operators.
                     nextSelector = new StructListSelector(tokens, i, end, model);
+                    break;
                 }
                 if (!hasOperator)
                     AddFilters(tokens, start, end, model);
@@ -921,8 +929,8 @@ namespace ZenviNia.Structure.StructLists
                 internal Point3d point;
 
                 /// <summary>
-                /// The node id is everything after the first character, and the node must exist in
-                /// the model. The axis is chosen by the first character for X and by the first two
+                /// The node id is everything after the axis prefix, and the node must exist in the
+                /// model. The axis is chosen by the first character for X and by the first two
                 /// characters for Y and Z.
                 /// </summary>
                 internal static bool TryParse(string text, StructureAnalysisModel model, out CartesianAxisFilter filter)
@@ -931,7 +939,8 @@ namespace ZenviNia.Structure.StructLists
                     if (text.Length < 1)
                         return false;
                     int nodeId;
-                    if (!int.TryParse(text.Substring(1), out nodeId))
+                    int prefix = string.Compare(text.Substring(0, 1), EmbeddedResourceLoader.GetResourceString(19070), true) == 0 ? 1 : 2;
+                    if (text.Length < prefix || !int.TryParse(text.Substring(prefix), out nodeId))
                         return false;
                     StructNode node = model.modelMain.collectionNodes[nodeId];
                     if (node == null)
@@ -1054,7 +1063,7 @@ namespace ZenviNia.Structure.StructLists
                     // Grows to about 1.2 times the requested index: index 100 gives 121 slots, so
                     // maxIndex becomes 120.
                     CheckResult[] resized = new CheckResult[(int)(index * 1.2) + 1];
-                    Array.Copy(results, resized, maxIndex);
+                    Array.Copy(results, resized, maxIndex + 1);
                     results = resized;
                     maxIndex = resized.Length - 1;
                 }
@@ -1074,7 +1083,7 @@ namespace ZenviNia.Structure.StructLists
                 if (index > maxIndex)
                 {
                     CheckResult[] resized = new CheckResult[(int)(index * 1.2) + 1];
-                    Array.Copy(results, resized, maxIndex);
+                    Array.Copy(results, resized, maxIndex + 1);
                     results = resized;
                     maxIndex = resized.Length - 1;
                 }
@@ -1089,7 +1098,7 @@ namespace ZenviNia.Structure.StructLists
                 if (index > maxIndex)
                 {
                     CheckResult[] resized = new CheckResult[(int)(index * 1.2) + 1];
-                    Array.Copy(results, resized, maxIndex);
+                    Array.Copy(results, resized, maxIndex + 1);
                     results = resized;
                     maxIndex = resized.Length - 1;
                 }
@@ -1105,7 +1114,7 @@ namespace ZenviNia.Structure.StructLists
 
             /// <summary>
             /// Returns one flag per id from 0 to Last of elements or nodes; slot 0 is never set.
-            /// Other list types get a one-slot array.
+            /// Other list types get a one-slot array. Ids past the end are left out.
             /// </summary>
             internal bool[] GetMembership(StructList list)
             {
@@ -1123,7 +1132,8 @@ namespace ZenviNia.Structure.StructLists
                         membership[i] = false;
                     string[] tokens = StructList.SplitTokens(expandedText);
                     for (int i = 0; i <= tokens.GetUpperBound(0); i++)
-                        membership[int.Parse(tokens[i])] = true;
+                        if (int.Parse(tokens[i]) <= count)
+                            membership[int.Parse(tokens[i])] = true;
                     return membership;
                 }
                 if (list.Type == StructListType.ELEMENT)

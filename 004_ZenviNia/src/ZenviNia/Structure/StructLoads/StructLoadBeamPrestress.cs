@@ -37,7 +37,7 @@ namespace ZenviNia.Structure.StructLoads
                     {
                         // Four words means no name: keyword, list, case, load.
                         case 4:
-                            return new StructLoadBeamPrestress(words[offset], int.Parse(words[offset + 1]), double.Parse(words[offset + 2], valleBex.ni)) { m_type = FieldKeywords.getKeyword(words[1 + offset - 1]) };
+                            return new StructLoadBeamPrestress(words[offset], int.Parse(words[offset + 1]), double.Parse(words[offset + 2], valleBex.ni)) { m_type = FieldKeywords.getKeyword(words[offset - 1]) };
                         default:
                             // Otherwise the word after the keyword is the name and the rest shift
                             // by one. Fewer than five words throws.

@@ -38,16 +38,23 @@ namespace ZenviNia.Structure.StructLoads
       return null ;
     }
     /// <summary>
-    /// A beam temperature load covers the curve members of its list as one constant activity, using
-    /// the base load value.
+    /// A beam temperature load covers the curve members of its list as one constant activity, or,
+    /// between two positions, as a linear one from the load value to SecondLoad. The load type
+    /// picks the constant change or the gradient along Y or Z.
     /// </summary>
     override internal void AddToIfcModel(IfcStructuralAnalysisModel model, IfcStructuralLoadCase loadCase)
     {
       IfcStructuralLoadTemperature load = null ;
       if (load == null)
-        load = new IfcStructuralLoadTemperature(model.dsq, LoadValue, 0, 0) { Name = cdh };
-      // Only the base load value goes into the IFC load, so Position1, Position2 and SecondLoad do
-      // not reach the model.
+        load = new IfcStructuralLoadTemperature(model.dsq, LoadType == TYPE.CONS ? LoadValue : 0, LoadType == TYPE.DY ? LoadValue : 0, LoadType == TYPE.DZ ? LoadValue : 0) { Name = cdh };
+      if (Position1 != Position2)
+      {
+        IfcStructuralLoadTemperature loadEnd = new IfcStructuralLoadTemperature(model.dsq, LoadType == TYPE.CONS ? SecondLoad : 0, LoadType == TYPE.DY ? SecondLoad : 0, LoadType == TYPE.DZ ? SecondLoad : 0) { Name = cdh };
+        IfcStructuralLoadConfiguration loadConfig = new IfcStructuralLoadConfiguration(load, Position1, loadEnd, Position2) ;
+        foreach (IfcStructuralCurveMember member in GetCurveMembers())
+          new IfcStructuralCurveAction(loadCase, member, loadConfig, true, false, IfcStructuralCurveActivityTypeEnum.LINEAR) ;
+        return ;
+      }
       loadCase.idq(cdh, GetCurveMembers(), load, true, false, IfcStructuralCurveActivityTypeEnum.CONST, new List<int>()) ;
     }
   }

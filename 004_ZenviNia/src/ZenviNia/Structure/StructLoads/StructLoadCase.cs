@@ -226,9 +226,8 @@ namespace ZenviNia.Structure.StructLoads
                     double value = 1;
                     if (!double.TryParse(str, out value))
                         value = 1;
-                    // Reads the character after 'A' directly, so a definition that ends in 'A'
-                    // runs past the end of the string.
-                    c = mDef[++i];
+                    // A definition that ends in 'A' gives a term with no case id, which is skipped.
+                    c = ++i < mDef.Length ? mDef[i] : ' ';
                     str = "";
                     while (char.IsDigit(c))
                     {
@@ -384,13 +383,13 @@ namespace ZenviNia.Structure.StructLoads
         }
         internal virtual void AddToIfcModel(IfcStructuralAnalysisModel model, IfcStructuralLoadCase ifcLlc) { }
         /// <summary>
-        /// Resolves the list to node connections, skipping missing nodes. getIDs can return null
-        /// for an empty list, which the capacity call does not guard against.
+        /// Resolves the list to node connections, skipping missing nodes. An empty list gives no
+        /// connections.
         /// </summary>
         internal List<IfcStructuralPointConnection> GetPointConnections()
         {
             StructListType listType = GetListType();
-            List<int> indexes = getIDs(listType);
+            List<int> indexes = getIDs(listType) ?? new List<int>();
             List<IfcStructuralPointConnection> members = new List<IfcStructuralPointConnection>(indexes.Count);
             foreach (int i in indexes)
             {
@@ -463,6 +462,7 @@ namespace ZenviNia.Structure.StructLoads
             LoadValue = ld.LoadValue;
             mDir = ld.mDir;
             mAxisRef = ld.mAxisRef;
+            AxisIndex = ld.AxisIndex;
             mProjected = ld.mProjected;
         }
         /// <summary>
@@ -489,12 +489,12 @@ namespace ZenviNia.Structure.StructLoads
             mProjected = projected;
         }
         /// <summary>
-        /// Only LOCAL looks up a stored axis; every other reference gets a fresh world-XY global
-        /// axis.
+        /// Only a numbered axis (AXIS) looks up a stored axis; every other reference gets a fresh
+        /// world-XY global axis.
         /// </summary>
         public StructAxis StructAxis()
         {
-            if (mAxisRef == AxisReference.LOCAL)
+            if (mAxisRef == AxisReference.AXIS)
                 return ModelRegistry.mModel.mAxes[AxisIndex];
             return new StructAxis(0, "GLOBAL", STRUCTAXISTYPE.CART, Plane.WorldXY);
         }
