@@ -1132,8 +1132,11 @@ namespace ZenviNia.Structure.StructLists
                         membership[i] = false;
                     string[] tokens = StructList.SplitTokens(expandedText);
                     for (int i = 0; i <= tokens.GetUpperBound(0); i++)
-                        if (int.Parse(tokens[i]) <= count)
-                            membership[int.Parse(tokens[i])] = true;
+                    {
+                        int id = int.Parse(tokens[i]);
+                        if (id <= count)
+                            membership[id] = true;
+                    }
                     return membership;
                 }
                 if (list.Type == StructListType.ELEMENT)

@@ -44,13 +44,13 @@ namespace ZenviNia.Structure.StructLoads
     /// </summary>
     override internal void AddToIfcModel(IfcStructuralAnalysisModel model, IfcStructuralLoadCase loadCase)
     {
+      IfcStructuralLoadTemperature temperature(double value) => new IfcStructuralLoadTemperature(model.dsq, LoadType == TYPE.CONS ? value : 0, LoadType == TYPE.DY ? value : 0, LoadType == TYPE.DZ ? value : 0) { Name = cdh };
       IfcStructuralLoadTemperature load = null ;
       if (load == null)
-        load = new IfcStructuralLoadTemperature(model.dsq, LoadType == TYPE.CONS ? LoadValue : 0, LoadType == TYPE.DY ? LoadValue : 0, LoadType == TYPE.DZ ? LoadValue : 0) { Name = cdh };
+        load = temperature(LoadValue) ;
       if (Position1 != Position2)
       {
-        IfcStructuralLoadTemperature loadEnd = new IfcStructuralLoadTemperature(model.dsq, LoadType == TYPE.CONS ? SecondLoad : 0, LoadType == TYPE.DY ? SecondLoad : 0, LoadType == TYPE.DZ ? SecondLoad : 0) { Name = cdh };
-        IfcStructuralLoadConfiguration loadConfig = new IfcStructuralLoadConfiguration(load, Position1, loadEnd, Position2) ;
+        IfcStructuralLoadConfiguration loadConfig = new IfcStructuralLoadConfiguration(load, Position1, temperature(SecondLoad), Position2) ;
         foreach (IfcStructuralCurveMember member in GetCurveMembers())
           new IfcStructuralCurveAction(loadCase, member, loadConfig, true, false, IfcStructuralCurveActivityTypeEnum.LINEAR) ;
         return ;
